@@ -1,0 +1,9 @@
+namespace Audio.Domain.Shared.Models
+{
+    public class OggFile
+    {
+        public string Name { get; set; } = null!;
+
+        public byte[] File { get; set; } = null!;
+    }
+}

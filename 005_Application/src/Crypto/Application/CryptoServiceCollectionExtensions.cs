@@ -1,0 +1,19 @@
+using System.Reflection;
+using Crypto.Application.Contracts.Services;
+using Crypto.Application.Services;
+using Evvetia.Crypto.Interfaces;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Crypto.Application;
+
+public static class CryptoServiceCollectionExtensions
+{
+    public static void ConfigureCrypto(this IServiceCollection services)
+    {
+        var executingAssembly = Assembly.GetExecutingAssembly();
+        services.AddAutoMapper(executingAssembly);
+        services.AddSingleton<ICspMessage, CspMessage>();
+
+        services.AddSingleton<ICryptoService, Services.CryptoService>();
+    }
+}

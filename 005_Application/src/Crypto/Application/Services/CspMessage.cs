@@ -1,0 +1,11 @@
+using Evvetia.Crypto.Interfaces;
+
+namespace Crypto.Application.Services;
+
+internal class CspMessage : ICspMessage
+{
+    public void Message(string message, CheckCspMessageLevel icon, int containerHash)
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace ExamManagement.Application.Contracts.Models;
+
+public class ExamJournal
+{
+    public DateTime CreateDate { get; set; }
+}

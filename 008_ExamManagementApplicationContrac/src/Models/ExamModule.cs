@@ -1,0 +1,37 @@
+using ExamManagement.Application.Contracts.Enums;
+using Scheduler.Core.Enums;
+
+namespace ExamManagement.Application.Contracts.Models;
+
+public class ExamModule
+{
+    public int Id { get; set; }
+
+    public DateTime ExamDate { get; set; }
+
+    public int SubjectCode { get; set; }
+
+    public string? SubjectName { get; set; }
+
+    public string? ModuleName { get; set; }
+
+    public string ExamStateName { get; set; } = null!;
+
+    public ModuleType ModuleType { get; set; }
+
+    public ExamState ExamState { get; set; }
+
+    public bool IsReserve { get; set; }
+
+    public int? AuditoriumCode { get; set; }
+
+    public SubjectType SubjectType { get; set; }
+
+    public BlankSetType BlankSetType { get; set; }
+
+    public bool IsOvz { get; set; }
+
+    public DateTime? KeyActivateDate { get; set; }
+
+    public DateTime? ScanningStartDate { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Domain.Contracts.Pdf;
+
+public class IPdfText
+{
+    public string Text { get; set; }
+    public bool IsBold { get; set; }
+}

@@ -1,0 +1,26 @@
+using ExamManagement.Domain.Shared.Enums;
+using Scheduler.Core.Enums;
+
+namespace Kege.Domain.Shared.Models.Export;
+
+/// <summary>
+/// Exam and station codes used to fill exports, acts and journals.
+/// </summary>
+public class ExamInfo
+{
+    public int RegionCode { get; set; }
+    public int MsuCode { get; set; }
+    public int StationCode { get; set; }
+    public int ComputerNumber { get; set; }
+    public int SubjectCode { get; set; }
+    public string SubjectName { get; set; }
+    public DateTime ExamDate { get; set; }
+    public ExamType ExamType { get; set; }
+    public ModuleType ModuleType { get; set; }
+    /// <summary>
+    /// These two flags feed IsReserveStation and StationType in WorkstationExam.
+    /// </summary>
+    public bool IsReserve { get; set; }
+    public bool IsOvz { get; set; }
+    public int AuditoriumCode { get; set; }
+}

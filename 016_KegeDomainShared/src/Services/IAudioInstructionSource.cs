@@ -1,0 +1,6 @@
+namespace Kege.Domain.Shared.Services;
+
+public interface IAudioInstructionSource
+{
+    public Task<byte[]> Get();
+}

@@ -1,0 +1,17 @@
+using Microsoft.Extensions.DependencyInjection;
+using Audio.Domain.Ege.Services;
+using Audio.Domain.Shared.Services;
+
+namespace Audio.Domain.Ege;
+
+public static class AudioDomainServiceCollectionExtensions
+{
+    /// <summary>
+    /// Transient registration: every resolution creates a fresh instance of both services.
+    /// </summary>
+    public static void ConfigureAudioDomainEge(this IServiceCollection services)
+    {
+        services.AddTransient<ITestOggSource, TestOggSource>();
+        services.AddTransient<IKimReader, KimReader>();
+    }
+}

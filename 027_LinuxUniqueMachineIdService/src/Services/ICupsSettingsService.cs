@@ -1,0 +1,10 @@
+namespace LinuxUniqueMachineIdService.Services
+{
+    public interface ICupsSettingsService
+    {
+        /// <summary>
+        /// The controller encodes this result as JSON a second time before returning it.
+        /// </summary>
+        Task<string> CheckCupsSettings();
+    }
+}

@@ -1,0 +1,13 @@
+using AutoMapper;
+using Evvetia.Common.Infrastructure.Enums;
+
+namespace Shared.Application.Mappings
+{
+    internal class EnumMappingsProfile : Profile
+    {
+        public EnumMappingsProfile() : base()
+        {
+            CreateMap<EndExamReason, Contracts.Enums.EndExamReason>().ReverseMap();
+        }
+    }
+}

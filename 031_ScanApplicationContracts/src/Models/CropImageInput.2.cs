@@ -1,0 +1,9 @@
+namespace Scan.Application.Contracts.Models;
+
+public class CropImageInput
+{
+    public int X { get; set; }
+    public int Y { get; set; }
+    public int Width { get; set; }
+    public int Height { get; set; }
+}

@@ -1,0 +1,12 @@
+using Kim.Common.Infrastructure.Enums;
+
+namespace Scan.Application.Contracts.Models;
+
+public class ImageInfo
+{
+    public DateTime ProcessedDateTime { get; set; }
+    public int TimeOfProcessing { get; set; }
+    public string Ean13 { get; set; }
+    public string QrCode { get; set; }
+    public string ScanType { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Scan.Application.Contracts.Models;
+
+public class NotificationRequest
+{
+    public List<int> ScanAuditoriumExamIds { get; set; }
+}

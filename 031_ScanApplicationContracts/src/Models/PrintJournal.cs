@@ -1,0 +1,19 @@
+namespace Scan.Application.Contracts.Models;
+
+/// <summary>
+/// One print journal record: room, subject, date and reserve flag say what was printed, and
+/// PrintedSetCount says how many sets.
+/// </summary>
+public class PrintJournal
+{
+    public string FileName { get; set; }
+    public string ComputerUniqueHash { get; set; }
+    public string ComputerUniqueValue { get; set; }
+    public int RegionCode { get; set; }
+    public int StationCode { get; set; }
+    public int AuditoriumCode { get; set; }
+    public int SubjectCode { get; set; }
+    public DateTime ExamDate { get; set; }
+    public bool IsReserve { get; set; }
+    public int PrintedSetCount { get; set; }
+}

@@ -1,0 +1,15 @@
+namespace Scan.Application.Contracts.Models;
+
+/// <summary>
+/// Adds required-form flags and an export time to the shared counts; ExportTime is null until it is
+/// assigned.
+/// </summary>
+public class ScanAuditorium : ScanAuditoriumBase
+{
+    public bool IgnoreNotifications { get; set; }
+    public bool RegRequired { get; set; }
+    public bool A1Required { get; set; }
+    public bool A2Required { get; set; }
+    public bool DopRequired { get; set; }
+    public DateTime? ExportTime { get; set; }
+}

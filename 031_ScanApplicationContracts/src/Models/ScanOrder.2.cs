@@ -1,0 +1,7 @@
+namespace Scan.Application.Contracts.Models;
+
+public class ScanOrder
+{
+    public Guid Id { get; set; }
+    public int Order { get; set; }
+}

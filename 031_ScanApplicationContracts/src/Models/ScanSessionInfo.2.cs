@@ -1,0 +1,7 @@
+namespace Scan.Application.Contracts.Models;
+
+public class ScanSessionInfo
+{
+    public DateTime BeginScan { get; set; }
+    public DateTime EndScan { get; set; }
+}

@@ -1,0 +1,12 @@
+namespace Recognition.Application.Contracts.Models;
+
+public class RecognitionResult : RecognitionModule.Features.Recognition.Models.RecognitionResult
+{
+    public RecognitionResult()
+    {
+    }
+
+    public bool AlignmentResult { get; set; }
+
+    public string AlignmentError { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Kege.Application.Contracts.Models.Export;
+
+/// <inheritdoc />
+public class Blank : KegeExportItem
+{
+}

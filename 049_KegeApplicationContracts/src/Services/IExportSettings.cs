@@ -1,0 +1,6 @@
+namespace Kege.Application.Contracts.Services;
+
+public interface IExportSettings
+{
+    string ExportAnswerFolderName { get; }
+}

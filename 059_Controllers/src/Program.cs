@@ -1,0 +1,44 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using PrintDboApi.Controllers;
+
+ProcessArgs(args);
+return;
+
+static void ProcessArgs(string[] args)
+{
+  var builder = WebApplication.CreateBuilder(args);
+
+  // Add services to the container.
+  builder.Services.AddMemoryCache();
+
+  builder.Services.AddControllers().AddJsonOptions(o =>
+  {
+    o.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter());
+  });
+
+  builder.Services.AddEndpointsApiExplorer();
+  builder.Services.AddSwaggerGen();
+
+  builder.Services.AddCors(policyBuilder =>
+    policyBuilder.AddDefaultPolicy(policy =>
+    {
+      policy.SetIsOriginAllowed(origin => new Uri(origin).Host == "localhost")
+        .AllowAnyHeader()
+        .AllowAnyMethod();
+    })
+  );
+
+  var app = builder.Build();
+
+  // Configure the HTTP request pipeline.
+  if (app.Environment.IsDevelopment())
+  {
+    app.UseSwagger();
+    app.UseSwaggerUI();
+  }
+
+  app.UseCors();
+  app.MapControllers();
+  app.Run();
+}

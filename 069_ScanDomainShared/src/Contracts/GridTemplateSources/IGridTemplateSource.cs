@@ -1,0 +1,5 @@
+namespace Scan.Domain.Shared.Contracts.GridTemplateSources;
+public interface IGridTemplateSource
+{   
+    Task<byte[]> GetTemplateAsync(string templateName);
+}

@@ -1,0 +1,6 @@
+namespace Scan.Domain.Shared.Contracts.TestPage;
+
+public interface ITestPageSource
+{
+    Task<byte[]> GetTestPage();
+}

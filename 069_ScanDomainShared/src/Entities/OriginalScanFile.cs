@@ -1,0 +1,20 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Scan.Domain.Shared.Entities;
+
+[Table("OriginalScanFiles")]
+public class OriginalScanFile
+{
+    [Key]
+    public Guid Id { get; set; }
+
+    [ForeignKey(nameof(Id))]
+    public ScanMetadata ScanMetadata { get; set; }
+
+    [Required]
+    public byte[] Data { get; set; }
+
+    public string ContentType { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Scan.Domain.Shared.Enums;
+
+public enum BarcodeStatus
+{
+    Found, NotFound, Error
+}

@@ -1,0 +1,7 @@
+namespace Scan.Domain.Shared.Enums;
+
+public enum BlankOrientationType
+{
+    Landscape,
+    Portrait
+}

@@ -1,0 +1,11 @@
+using Kim.Common.Infrastructure.Enums;
+
+namespace Scan.Domain.Shared.Models;
+
+public class BarcodeInfo
+{
+    public BlankBarcodeType Type { get; set; }
+    public FormStationCodes SubType { get; set; }
+    public int PageNo { get; set; }
+    public int PageCount { get; set; }
+}

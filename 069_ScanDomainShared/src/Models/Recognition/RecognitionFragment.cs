@@ -1,0 +1,7 @@
+namespace Scan.Domain.Shared.Models.Recognition;
+
+public class RecognitionFragment
+{
+    public string Name { get; set; }
+    public byte[] Image { get; set; }
+}

@@ -1,0 +1,54 @@
+using Microsoft.Extensions.FileProviders;
+using System.Text.Json.Serialization;
+
+internal class Program
+{
+    private static void Main(string[] args)
+    {
+        var builder = WebApplication.CreateBuilder(args);
+
+        // Add services to the container.
+        builder.Services.AddMemoryCache();
+
+        builder.Services.AddControllers()
+            .AddJsonOptions(o =>
+            {
+                o.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter());
+            });
+
+        builder.Services.AddEndpointsApiExplorer();
+
+        if (builder.Environment.IsDevelopment())
+        {
+            builder.Services.AddSwaggerGen();
+        }
+        builder.Services.AddCors(policyBuilder =>
+        {
+            policyBuilder.AddDefaultPolicy(policy =>
+            {
+                policy.SetIsOriginAllowed((origin) =>
+                {
+                    var host = new Uri(origin).Host;
+                    return host == "localhost";
+                })
+                .AllowAnyHeader()
+                .AllowAnyMethod();
+            });
+        });
+
+        var app = builder.Build();
+
+        // Configure the HTTP request pipeline.
+        if (app.Environment.IsDevelopment())
+        {
+            app.UseSwagger();
+            app.UseSwaggerUI();
+        }
+
+        app.UseCors();
+
+        app.MapControllers();
+
+        app.Run();
+    }
+}

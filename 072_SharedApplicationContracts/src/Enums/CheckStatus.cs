@@ -1,0 +1,10 @@
+namespace Shared.Application.Contracts.Enums
+{
+    public enum CheckStatus
+    {
+        None,
+        Success,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Application.Contracts.Enums
+{
+    public enum EncryptionType
+    {
+        None,
+        Gost,
+        Rsa
+    }
+}

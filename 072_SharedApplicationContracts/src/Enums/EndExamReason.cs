@@ -1,0 +1,9 @@
+namespace Shared.Application.Contracts.Enums;
+
+public enum EndExamReason
+{
+    Standard,
+    Reserve,
+    Absence,
+    Technical
+}

@@ -1,0 +1,11 @@
+namespace Shared.Application.Contracts.Enums;
+
+public enum TechPreparationItemType
+{
+    CheckSystemDateTime,
+    LoadInternetPackage,
+    CheckScanner,
+    CheckToken,
+    LoadCertPackage,
+    GenerateAct
+}

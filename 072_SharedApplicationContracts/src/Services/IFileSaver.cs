@@ -1,0 +1,6 @@
+namespace Shared.Application.Contracts.Services;
+
+public interface IFileSaver
+{
+    string Save(string fullName, byte[] data);
+}

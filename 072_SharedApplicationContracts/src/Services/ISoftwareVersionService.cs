@@ -1,0 +1,9 @@
+using Shared.Application.Contracts.Models;
+
+namespace Shared.Application.Contracts.Services
+{
+    public interface ISoftwareVersionService
+    {
+        AppVersion Get();
+    }
+}

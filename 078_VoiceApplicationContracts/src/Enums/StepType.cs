@@ -1,0 +1,10 @@
+namespace Voice.Application.Contracts.Enums;
+
+public enum StepType
+{
+    ReadyToStart,
+    StartSpeaking,
+    Task,
+    Question,
+    Finish
+}

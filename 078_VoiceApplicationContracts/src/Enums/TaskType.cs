@@ -1,0 +1,7 @@
+namespace Voice.Application.Contracts.Enums;
+public enum TaskType
+{
+    Simple,
+    Multiple,
+    SelectOne
+}

@@ -1,0 +1,7 @@
+namespace Voice.Application.Contracts.Models;
+
+public class BackgroundMelodySettings
+{
+    public string FileName { get; set; }
+    public float Volume { get; set; }
+}

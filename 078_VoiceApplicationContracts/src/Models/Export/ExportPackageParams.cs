@@ -1,0 +1,15 @@
+namespace Voice.Application.Contracts.Models.Export;
+
+public class ExportPackageParams
+{
+    public string WorkingDir { get; set; }
+    public int RegionCode { get; set; }
+    public int StationCode { get; set; }
+    public int AuditoriumCode { get; set; }
+    public int ComputerNumber { get; set; }
+    public DateTime ExamDate { get; set; }
+    public int SubjectCode { get; set; }
+    public string SubjectName { get; set; }
+    public int WorkCount { get; set; }
+    public List<AudioFileInfo> AudioFiles { get; set; }
+}

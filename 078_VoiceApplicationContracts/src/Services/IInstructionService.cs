@@ -1,0 +1,8 @@
+using Voice.Domain.Shared.Enums;
+
+namespace Voice.Application.Contracts.Services;
+
+public interface IInstructionService
+{
+    Task<byte[]> GetInstructionAsync(int subjectCode, bool isOvz, InstructionTheme theme);
+}

@@ -1,0 +1,6 @@
+namespace Voice.Application.Contracts.Services;
+
+public interface IVoiceExportSettings
+{
+    string ExportAnswerFolderName { get; }
+}

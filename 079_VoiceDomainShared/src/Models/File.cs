@@ -1,0 +1,7 @@
+namespace Voice.Domain.Shared.Models;
+
+public class File
+{
+    public string Name { get; set; }
+    public byte[] Data { get; set; }
+}
