@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using Evvetia.Extension;
+using Kim.Extension;
 
 namespace Files.Core
 {

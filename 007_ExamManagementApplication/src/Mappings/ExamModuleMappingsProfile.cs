@@ -7,7 +7,7 @@ using ExamModule = ExamManagement.Domain.Shared.Entities.ExamModule;
 using ExamModuleItem = ExamManagement.Application.Contracts.Models.ExamModuleItem;
 using ExamModuleCollection = ExamManagement.Application.Contracts.Models.ExamModuleCollection;
 using System.Linq;
-using Evvetia.Extension;
+using Kim.Extension;
 
 namespace ExamManagement.Application.Mappings;
 

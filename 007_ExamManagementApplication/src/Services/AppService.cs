@@ -1,5 +1,5 @@
 using ExamManagement.Application.Contracts.Services;
-using Evvetia.Common.Infrastructure.Entities;
+using Kim.Common.Infrastructure.Entities;
 using Shared.Application.Contracts.Services;
 using Shared.Domain.Extensions;
 using Shared.Ef.Services;

@@ -6,7 +6,7 @@ using ExamManagement.Domain.Shared.Entities;
 using ExamManagement.Domain.Shared.Enums;
 using ExamManagement.Domain.Shared.Services;
 using ExamManagement.Ef;
-using Evvetia.Extension;
+using Kim.Extension;
 using Microsoft.EntityFrameworkCore;
 using Repository.Ef;
 using Scheduler.Core.Async;

@@ -1,5 +1,5 @@
 using ExamManagement.Ef;
-using Evvetia.Extension;
+using Kim.Extension;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Repository.Ef;

@@ -6,7 +6,7 @@ using ExamManagement.Application.Contracts.Services;
 using ExamManagement.Domain.Shared.Entities;
 using ExamManagement.Domain.Shared.Services;
 using ExamManagement.Ef;
-using Evvetia.Extension;
+using Kim.Extension;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Repository.Ef;

@@ -1,4 +1,4 @@
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 
 namespace Recognition.Domain.Shared.Models
 {

@@ -1,4 +1,4 @@
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Recognition.Domain.Shared.Models;
 using System.Collections.Generic;
 using System.Threading.Tasks;

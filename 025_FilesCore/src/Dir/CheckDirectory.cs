@@ -1,5 +1,5 @@
 using System.IO;
-using Evvetia.Extension;
+using Kim.Extension;
 using System.Runtime.InteropServices;
 
 namespace Files.Core.Dir

@@ -1,4 +1,4 @@
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Scan.Domain.Shared.Contracts.ScanStatistic;
 using Shared.Domain.Extensions;
 

@@ -22,7 +22,7 @@ public class StatAuditoriumForms : StatBase
         var audForms = BlankTypeConverter.GetAuditoryForms(StatParams.Subject.BlankSetType);
 
         return s =>
-            Evvetia.Common.Infrastructure.Enums.BlankBarcodeType.Form.HasFlag(s.BlankType) &&
+            Kim.Common.Infrastructure.Enums.BlankBarcodeType.Form.HasFlag(s.BlankType) &&
             audForms.Any(st => st == s.BlankSubType);
     }
 }

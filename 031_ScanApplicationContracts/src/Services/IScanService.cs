@@ -1,4 +1,4 @@
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Scan.Application.Contracts.Enums;
 using Scan.Application.Contracts.Models;
 

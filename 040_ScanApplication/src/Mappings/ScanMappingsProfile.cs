@@ -1,7 +1,7 @@
 using AutoMapper;
 using ExamManagement.Application.Contracts.Models;
-using Evvetia.Common.Infrastructure.Enums;
-using Evvetia.Extension;
+using Kim.Common.Infrastructure.Enums;
+using Kim.Extension;
 using Scan.Domain.Shared.Entities;
 using Scan.Domain.Shared.Extensions;
 using System.Linq;

@@ -1,5 +1,5 @@
-using Evvetia.Common.Infrastructure.Enums;
-using Evvetia.Extension;
+using Kim.Common.Infrastructure.Enums;
+using Kim.Extension;
 using Scan.Application.Contracts.Models;
 using System;
 using AutoMapper;

@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 using AutoMapper;
 using FileStorage.Application.Contracts.Models;
 using FileStorage.Ef.Extensions;
-using Evvetia.Extension;
+using Kim.Extension;
 using Microsoft.EntityFrameworkCore;
 using Repository.Ef;
 using System;

@@ -1,9 +1,9 @@
 using System.Security;
-using Evvetia.Extension;
+using Kim.Extension;
 using AutoMapper;
-using Evvetia.Common.Infrastructure.Dbo2;
-using Evvetia.Common.Infrastructure.Enums.Common;
-using Evvetia.Serializer.Serializer;
+using Kim.Common.Infrastructure.Dbo2;
+using Kim.Common.Infrastructure.Enums.Common;
+using Kim.Serializer.Serializer;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;

@@ -1,8 +1,8 @@
 using System.IO.Compression;
 using AutoMapper;
 using ExamManagement.Domain.Shared.Services;
-using Evvetia.Common.Infrastructure.Enums;
-using Evvetia.Serializer.Serializer;
+using Kim.Common.Infrastructure.Enums;
+using Kim.Serializer.Serializer;
 
 using Microsoft.Extensions.Logging;
 

@@ -1,5 +1,5 @@
 using ExamManagement.Domain.Shared.Enums;
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Scan.Domain.Services.ScanStatistic.StatsBuilders;
 using Scan.Domain.Shared.Contracts.ScanStatistic;
 using Scan.Domain.Shared.Enums;

@@ -1,7 +1,7 @@
 #nullable enable
 using System.Linq;
 using AutoMapper;
-using Evvetia.Crypto.Infrastructure.KeyExchangeItems.KeyExchangeEntities;
+using Kim.Crypto.Infrastructure.KeyExchangeItems.KeyExchangeEntities;
 using SymmetricKeys.Application.Contracts.Models;
 using SymmetricKeys.Domain.Shared.Entities;
 

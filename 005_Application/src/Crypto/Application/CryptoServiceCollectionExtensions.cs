@@ -1,7 +1,7 @@
 using System.Reflection;
 using Crypto.Application.Contracts.Services;
 using Crypto.Application.Services;
-using Evvetia.Crypto.Interfaces;
+using Kim.Crypto.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Crypto.Application;

@@ -1,5 +1,5 @@
 using BarCodesUtils;
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Scan.Domain.Shared.Contracts.BlankTypeDetector;
 using Scan.Domain.Shared.Enums;
 using Scan.Domain.Shared.Models;

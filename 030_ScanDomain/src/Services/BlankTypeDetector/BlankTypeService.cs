@@ -1,4 +1,4 @@
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Scan.Domain.Shared.Contracts.BlankTypeDetector;
 using Scan.Domain.Shared.Enums;
 using Scan.Domain.Shared.Models;

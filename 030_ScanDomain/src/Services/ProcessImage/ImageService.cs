@@ -1,6 +1,6 @@
 using BarCodesUtils;
 using BarcodeReader.ImageSharp;
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Microsoft.Extensions.Logging;
 using MimeTypes;
 using SixLabors.ImageSharp;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using ExamManagement.Domain.Shared.Enums;
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Scan.Domain.Shared.Contracts.ScanStatistic;
 using Scan.Domain.Shared.Enums;
 using Scan.Domain.Shared.Models;

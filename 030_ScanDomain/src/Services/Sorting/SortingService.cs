@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 using Scan.Domain.Extensions;
 using Scan.Domain.Shared.Contracts.Sorting;
 using Scan.Domain.Shared.Entities;

@@ -1,7 +1,7 @@
 using AutoMapper;
 using Crypto.Application.Contracts.Models;
-using Evvetia.Crypto.Interfaces;
-using Evvetia.Extension;
+using Kim.Crypto.Interfaces;
+using Kim.Extension;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Crypto.Application.Mappings;

@@ -1,17 +1,17 @@
 using Crypto.Application.Contracts.Models;
 using Crypto.Application.Contracts.Services;
 using Crypto.Application.EqualityComparers;
-using Evvetia.Crypto.Infrastructure;
-using Evvetia.Crypto.Infrastructure.Extensions;
-using Evvetia.Crypto.Interfaces;
-using Evvetia.Crypto.Interfaces.Entities;
+using Kim.Crypto.Infrastructure;
+using Kim.Crypto.Infrastructure.Extensions;
+using Kim.Crypto.Interfaces;
+using Kim.Crypto.Interfaces.Entities;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Shared.Application.Contracts.Services;
 using System.Security.Cryptography.X509Certificates;
 using AutoMapper;
-using Evvetia.Extension;
+using Kim.Extension;
 using ICryptoService = Crypto.Application.Contracts.Services.ICryptoService;
 
 namespace Crypto.Application.Services;
@@ -21,14 +21,14 @@ internal class CryptoService : ICryptoService
     private readonly IMemoryCache _memoryCache;
     private readonly IConfigurationService _configurationService;
     private readonly IServiceProvider _serviceProvider;
-    private Evvetia.Crypto.Interfaces.ICryptoService _cryptoService;
+    private Kim.Crypto.Interfaces.ICryptoService _cryptoService;
     private ICheckTokenService _checkTokenService;
     private readonly ILogger<CryptoService> _logger;
     private readonly IMapper _mapper;
     private static bool tokeninfoinit = false;
 
     public CryptoService(IConfigurationService configurationService, IServiceProvider serviceProvider,
-        Evvetia.Crypto.Interfaces.ICryptoService cryptoService, ICheckTokenService checkTokenService, IMemoryCache memoryCache, ILogger<CryptoService> logger, IMapper mapper)
+        Kim.Crypto.Interfaces.ICryptoService cryptoService, ICheckTokenService checkTokenService, IMemoryCache memoryCache, ILogger<CryptoService> logger, IMapper mapper)
     {
         _configurationService = configurationService;
         _serviceProvider = serviceProvider;
@@ -48,7 +48,7 @@ internal class CryptoService : ICryptoService
 
         try
         {
-            _cryptoService = _serviceProvider.GetRequiredService<Evvetia.Crypto.Interfaces.ICryptoService>();
+            _cryptoService = _serviceProvider.GetRequiredService<Kim.Crypto.Interfaces.ICryptoService>();
             _checkTokenService = _serviceProvider.GetRequiredService<ICheckTokenService>();
             _cryptoService.GetContainerNames();
             // если не иниц, то подписываемся. Если уже подписались - дозаписывать делегат - кол-во событие увеличивается с каждым init и приводит к дублям.
@@ -184,7 +184,7 @@ internal class CryptoService : ICryptoService
         return _cryptoService.GetContainer;
     }
 
-    public int ImportSessionKey(Evvetia.Crypto.Infrastructure.KeyExchangeItems.KeyExchangeEntities.KeyExchange key)
+    public int ImportSessionKey(Kim.Crypto.Infrastructure.KeyExchangeItems.KeyExchangeEntities.KeyExchange key)
     {
         var cert = _cryptoService.GetCertificate();
         var exportedKey = key.ToCspKey(cert);

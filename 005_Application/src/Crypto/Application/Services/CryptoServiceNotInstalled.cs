@@ -1,7 +1,7 @@
 using System.Security.Cryptography.X509Certificates;
-using Evvetia.Crypto.Interfaces;
-using Evvetia.Crypto.Interfaces.Entities;
-using ICryptoService = Evvetia.Crypto.Interfaces.ICryptoService;
+using Kim.Crypto.Interfaces;
+using Kim.Crypto.Interfaces.Entities;
+using ICryptoService = Kim.Crypto.Interfaces.ICryptoService;
 
 namespace Crypto.Application.Services;
 

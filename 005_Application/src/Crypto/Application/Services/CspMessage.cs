@@ -1,4 +1,4 @@
-using Evvetia.Crypto.Interfaces;
+using Kim.Crypto.Interfaces;
 
 namespace Crypto.Application.Services;
 

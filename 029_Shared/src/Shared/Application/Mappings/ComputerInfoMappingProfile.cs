@@ -1,5 +1,5 @@
 using AutoMapper;
-using Evvetia.Common.Infrastructure.Entities;
+using Kim.Common.Infrastructure.Entities;
 using Shared.Application.Contracts.Models;
 
 namespace Shared.Application.Mappings;

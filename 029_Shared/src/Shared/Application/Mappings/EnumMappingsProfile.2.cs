@@ -1,5 +1,5 @@
 using AutoMapper;
-using Evvetia.Common.Infrastructure.Enums;
+using Kim.Common.Infrastructure.Enums;
 
 namespace Shared.Application.Mappings
 {

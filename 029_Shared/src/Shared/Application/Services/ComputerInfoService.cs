@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using AutoMapper;
-using Evvetia.Common.Infrastructure.Entities;
-using Evvetia.Extension;
+using Kim.Common.Infrastructure.Entities;
+using Kim.Extension;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Logging;

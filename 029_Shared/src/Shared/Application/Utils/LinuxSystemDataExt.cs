@@ -1,5 +1,5 @@
 using System.Text;
-using Evvetia.Extension;
+using Kim.Extension;
 using Shared.Application.Contracts.Models;
 
 namespace Shared.Application.Utils;
