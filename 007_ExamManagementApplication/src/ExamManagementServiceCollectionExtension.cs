@@ -4,6 +4,7 @@ using ExamManagement.Application.Contracts.Services.Preparation;
 using ExamManagement.Application.Services;
 using ExamManagement.Application.Services.Preparation;
 using ExamManagement.Ef;
+using Microsoft.Extensions.DependencyInjection;
 using Repository.Ef;
 using Shared.Application.Contracts.Services;
 
@@ -30,6 +31,8 @@ public static class ExamManagementServiceCollectionExtension
         services.AddScoped<IExamModulesService, ExamModulesService>();
         services.AddScoped<IFinishExamService, FinishExamService>();
         services.AddScoped<ITokenCertificateService, TokenCertificateService>();
+        services.AddScoped<ITokenFileService, TokenFileService>();
+        services.AddScoped<ITokenRepository, TokenFileService>();
         services.AddScoped<IChecklistService, ChecklistService>();
         services.AddScoped<IAuditoriumCodeChecker, AuditoriumCodeChecker>();
         services.AddScoped<ITokenChecker, TokenChecker>();

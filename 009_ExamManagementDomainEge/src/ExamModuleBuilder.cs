@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ExamManagement.Domain.Shared.Enums;
 using ExamManagement.Domain.Shared.Models;
-using ExamManagement.Domain.Shared.Options;
 using ExamManagement.Domain.Shared.Services;
 using Scheduler.Core.Async;
 using Scheduler.Core.Enums;

@@ -1,5 +1,6 @@
 using System;
 using Shared.Ef.Extensions;
+using Shared.Ef.Services;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -9,12 +10,12 @@ namespace ExamManagement.Ef.Migration;
 
 public static class ExamManagementEfMigrationServiceCollectionExtensions
 {
-    public static void ConfigureExamManagementDbMigration(this IServiceCollection services, IConfiguration config, string pass)
+    public static void ConfigureExamManagementDbMigration(this IServiceCollection services, IConfiguration config)
     {
         // Both the path and the database name come from configuration, so a missing key there
-        // reaches BuildConnectionString as null.
-        var conStr = config["DbNames:AppDbPath"].BuildConnectionString(config["DbNames:AppDb"], pass);
-        services.AddDbContext<MigrationExamManagementDbContext>(opt => opt.UseSqlite(conStr));
+        // reaches BuildConnectionString as null. The password is the one IDbSettings gives.
+        services.AddDbContext<MigrationExamManagementDbContext>((sp, opt) => opt.UseSqlite(config["DbNames:AppDbPath"]
+            .BuildConnectionString(config["DbNames:AppDb"], sp.GetRequiredService<IDbSettings>().GetPass())));
         services.AddTransient<ExamManagementMigrationService>();
     }
 

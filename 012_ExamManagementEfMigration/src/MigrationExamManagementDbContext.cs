@@ -103,7 +103,7 @@ public class MigrationExamManagementDbContext : DbContext
             {
                 Id = 1,
                 ExamModuleId = null,
-                ChecklistItemType = ExamManagement.Domain.Shared.Enums.ChecklistItemType.Default,
+                ChecklistItemType = ExamManagement.Domain.Shared.Enums.ChecklistItemType.SysDateTimeChecked,
                 Completed = false
             }
         });

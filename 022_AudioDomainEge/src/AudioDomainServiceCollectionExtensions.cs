@@ -1,6 +1,8 @@
 using Microsoft.Extensions.DependencyInjection;
 using Audio.Domain.Ege.Services;
 using Audio.Domain.Shared.Services;
+using Kim.Creator;
+using Kim.Creator.ReadWriteCryptoKim;
 
 namespace Audio.Domain.Ege;
 
@@ -13,5 +15,7 @@ public static class AudioDomainServiceCollectionExtensions
     {
         services.AddTransient<ITestOggSource, TestOggSource>();
         services.AddTransient<IKimReader, KimReader>();
+        services.AddSingleton<IKimCreator, KimCreator>();
+        services.AddSingleton<ICryptoKimCreator, CryptoKimCreator>();
     }
 }

@@ -193,7 +193,7 @@ namespace Files.Core
         {
             try
             {
-                if (new DriveInfo(fullPath).AvailableFreeSpace < fileSize)
+                if (DriveInfo.GetDrives().Where(d => Path.GetFullPath(fullPath).StartsWith(d.Name)).MaxBy(d => d.Name.Length).AvailableFreeSpace < fileSize)
                 {
                     throw new SaveFileException(
                         "При сохранении файла произошла ошибка (05), возможно недостаточно места.");

@@ -58,7 +58,7 @@ public static class ScanDomainEgeServiceContractExtensions
         services.AddTransient<IProtocol15Source, Protocol15Source>();
         services.AddTransient<IExportPackageBuilder, ExportPackageBuilder>();
         services.AddTransient<IExportTestPackageBuilder, ExportTestPackageBuilder>();
-        services.AddTransient<ITestFormsRepository, TestFormsRepository>();
+        services.AddTransient<ITestFormsRepository, Services.TestForms.TestFormsRepository>();
         services.Replace(ServiceDescriptor.Transient<IProtocol15ReportModelBuilder, Protocol15ReportModelBuilder>());
         services.Replace(ServiceDescriptor.Transient<IProtocol1501ReportModelBuilder, Protocol1501ReportModelBuilder>());
         services.Replace(ServiceDescriptor.Transient<IProtocol0102ReportModelBuilder, Protocol0102ReportModelBuilder>());

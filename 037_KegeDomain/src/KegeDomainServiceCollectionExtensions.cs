@@ -2,7 +2,10 @@ using Kege.Domain.Reports;
 using Kege.Domain.Services;
 using Kege.Domain.Shared.Reports;
 using Kege.Domain.Shared.Services;
+using Kim.Creator;
+using Kim.Creator.ReadWriteCryptoKim;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using System.Reflection;
 
 
@@ -18,6 +21,8 @@ namespace Kege.Domain
 
             services.AddAutoMapper(assembly);
             services.AddScoped<IKimReader, KimReader>();
+            services.TryAddTransient<IKimCreator, KimCreator>();
+            services.TryAddTransient<ICryptoKimCreator, CryptoKimCreator>();
             services.AddScoped<ITechReadyActBuilder, TechReadyActBuilder>();
             // JournalBuilder keeps its inputs in fields. As a scoped service, all callers in one
             // scope share one instance and overwrite each other's values.

@@ -1,4 +1,5 @@
 using System.Reflection;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Scan.Application.Contracts.Models;
 using Scan.Application.Contracts.Services;
@@ -8,6 +9,7 @@ using Scan.Application.Services;
 using Scan.Application.Services.Preparation;
 using Scan.Application.Services.QueueService;
 using Scan.Domain.Shared.Contracts;
+using Shared.Application.Contracts.Services;
 
 namespace Scan.Application
 {
@@ -41,8 +43,10 @@ namespace Scan.Application
             services.AddScoped<ITestScanChecker, TestScanChecker>();
             services.AddScoped<ITestScanService, TestScanService>();
             services.AddScoped<IActivationCodeService, ActivationCodeService>();
-            services.AddScoped<IScannerOptionsService, ScannerOptionsService>();
+            services.AddScoped<Contracts.Services.IScannerOptionsService, ScannerOptionsService>();
             services.AddScoped<IGridTemplateService, GridTemplateService>();
+            services.AddScoped<IScanningService, ScanningService>();
+            services.AddScoped<IHelpService, HelpService>();
 
             // Фоновые задачи
             services.AddHostedService<QueuedHostedService>();
@@ -52,6 +56,14 @@ namespace Scan.Application
             services.AddScoped<Domain.Shared.Contracts.IScanService, Services.ScanService>();
             services.AddScoped<IScanStatsService, Services.StatisticService>();
             services.AddScoped<INextBlankVerificationService, NextBlankVerificationService>();
+        }
+
+        /// <summary>
+        /// Адрес сервера распознавания из настроек (RecognitionApiBaseUrl)
+        /// </summary>
+        public static void RegisterRecognitionApi(this IServiceProvider provider, IConfiguration config)
+        {
+            provider.GetRequiredService<IApiRegistrationService>().RegisterApi("recognition", config["RecognitionApiBaseUrl"]);
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using Kim.Creator;
+using Kim.Creator.ReadWriteCryptoKim;
 using Microsoft.Extensions.DependencyInjection;
 using Voice.Domain.Services;
 using Voice.Domain.Services.ReportBuilders;
@@ -20,6 +22,8 @@ public static class VoiceDomainServiceCollectionExtensions
         services.AddScoped<ITextResourceSource, TextResourceSource>();
         services.AddScoped<ITestVoiceSource, TestVoiceSource>();
         services.AddScoped<IKimReader, KimReader>();
+        services.AddSingleton<IKimCreator, KimCreator>();
+        services.AddSingleton<ICryptoKimCreator, CryptoKimCreator>();
         services.AddScoped<ITechKimReader, TechKimReader>();
         services.AddScoped<IAudioEncoder, AudioEncoder>();
         services.AddScoped<IAudioDecoder, AudioDecoder>();

@@ -8,7 +8,7 @@ namespace SymmetricKeys.Application.Melrilor
         /// <summary>
         /// Returns void, so further registrations cannot be chained onto it.
         /// </summary>
-        public static void ConfigureSymmetricKeysMelrilor(this IServiceCollection services, IConfiguration config)
+        public static void ConfigureSymmetricKeysEge(this IServiceCollection services, IConfiguration config)
         {
             SymmetricKeys.Application.SymmetricKeysServiceCollectionExtensions.ConfigureSymmetricKeys(services);
             SymmetricKeys.Domain.SymmetricKeysServiceCollectionExtensions.ConfigureSymmetricKeysDomain(services);

@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 using OpenCvSharp;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 using RecognitionModule.Core.Configuration;
 using RecognitionModule.Core.Configuration.Convertors;

@@ -19,7 +19,7 @@ public class InstructionsController : ControllerBase
     
     [HttpGet("get")]
     [SwaggerResponse(StatusCodes.Status200OK, "Download a file.", typeof(FileContentResult))]
-    public async Task<IActionResult> Get(int subjectCode, bool isOvz, InstructionTheme theme = InstructionTheme.None)
+    public async Task<IActionResult> Get(int subjectCode, bool isOvz, InstructionTheme theme = InstructionTheme.Default)
     {
         try 
         {

@@ -8,6 +8,7 @@ using Voice.Application.Contracts.Models;
 using Voice.Application.Contracts.Models.Kim;
 using Voice.Application.Contracts.Models.TextRes;
 using Voice.Application.Contracts.Services;
+using Task = System.Threading.Tasks.Task;
 
 namespace VoiceApi.Controllers;
 

@@ -3,6 +3,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.Extensions.Logging.Abstractions;
 using Repository.Ef;
+using Shared.Ef.Ege.Services;
 using Shared.Ef.Extensions;
 
 namespace Tests.Shared;
@@ -34,7 +35,8 @@ public class SqliteDbTests : IDisposable
     [Fact]
     public async Task Repository_WritesAndDeletesThroughTheFactory_AndFullDiskBecomesIOException()
     {
-        var cs = DbNameExtensions.BuildConnectionString("%appdata%/" + _name, "repo.db", "pass");
+        // as the areas configure their contexts: AppDbPath.BuildConnectionString(AppDb, IDbSettings.GetPass())
+        var cs = ("%appdata%/" + _name).BuildConnectionString("repo.db", new DbSettings().GetPass());
         var options = new DbContextOptionsBuilder<NoteContext>().UseSqlite(cs).Options;
         await using (var ctx = new NoteContext(options)) await ctx.Database.EnsureCreatedAsync();
         var repo = new Repository<NoteContext>(new PooledDbContextFactory<NoteContext>(options), NullLogger<Repository<NoteContext>>.Instance);

@@ -23,7 +23,6 @@ internal class ExamModuleMappingsProfile : Profile
         CreateMap<Domain.Shared.Models.ExamModuleCollection, ExamModuleCollection>();
             
         CreateMap<Domain.Shared.Enums.ExamState, Contracts.Enums.ExamState>().ReverseMap();
-        CreateMap<Domain.Shared.Enums.ModuleType, Contracts.Enums.ModuleType>();
             
         CreateMap<ExamModule, ExamModuleGridItem>()
             .ForMember(d => d.Id, o => o.MapFrom(s => s.Id))

@@ -1,5 +1,6 @@
 using ExamManagement.Application.Contracts.Services;
 using Kim.Common.Infrastructure.Entities;
+using Microsoft.Extensions.Logging;
 using Shared.Application.Contracts.Services;
 using Shared.Domain.Extensions;
 using Shared.Ef.Services;

@@ -3,6 +3,7 @@ using ExamManagement.Application.Contracts.Models;
 using ExamManagement.Application.Contracts.Services;
 using ExamManagement.Ef;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
 using Repository.Ef;
 using ExamManagement.Domain.Shared.Exceptions;
 using System.Security.Cryptography.X509Certificates;

@@ -10,6 +10,7 @@ using Kim.Extension;
 using Microsoft.EntityFrameworkCore;
 using Repository.Ef;
 using Scheduler.Core.Async;
+using ICertificatePackageService = ExamManagement.Application.Contracts.Services.ICertificatePackageService;
 
 namespace ExamManagement.Application.Services;
 

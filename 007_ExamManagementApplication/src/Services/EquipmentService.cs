@@ -6,6 +6,7 @@ using ExamManagement.Ef;
 using Repository.Ef;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
+using Equipment = ExamManagement.Application.Contracts.Models.Equipment;
 
 namespace ExamManagement.Application.Services;
 

@@ -180,7 +180,7 @@ internal class ExamActivationService : IExamActivationService
         {
             Color = ColorType.Monochrome,
             Quality = QualityType.Normal,
-            Sides = SidesType.DuplexTumbleShort,
+            Sides = SidesType.TwoSidedShortEdge,
             NumberOfCopies = 1,
             Orientation = OrientationType.Portrait
         };

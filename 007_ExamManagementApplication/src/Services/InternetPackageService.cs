@@ -15,6 +15,8 @@ using Scheduler.Core.Async;
 using Entities = ExamManagement.Domain.Shared.Entities;
 using Shared.Application.Contracts.Services;
 using StationRegion = ExamManagement.Domain.Shared.Enums.StationRegion;
+using ExamState = ExamManagement.Domain.Shared.Enums.ExamState;
+using ChecklistItemType = ExamManagement.Application.Contracts.Enums.ChecklistItemType;
 
 namespace ExamManagement.Application.Services;
 

@@ -77,7 +77,7 @@ namespace ExamManagement.Application.Services
                     await ctx.SaveChangesAsync();
                     await tran.CommitAsync();
 
-                    _logger.LogInformation($"Реквизиты станции сохранены:\nРегион - {entity.RegionCode:00}, ППЭ - {entity.Code:0000}, № компьютера - {entity.ComputerNumber:000}");
+                    _logger.LogInformation($"Реквизиты станции сохранены:\nРегион - {(int)entity.RegionCode:00}, ППЭ - {entity.Code:0000}, № компьютера - {entity.ComputerNumber:000}");
 
                     return new Settings()
                     {

@@ -21,6 +21,11 @@ namespace ExamManagement.Application.Services
             _mapper = mapper;
         }
 
+        public async Task<List<StationExam>> GetStationExamsAsync()
+        {
+            return await _repository.ExecuteAsync(async ctx => _mapper.Map<List<StationExam>>(await ctx.Exams.ToListAsync()));
+        }
+
         public async Task<StationExam> CreateStationExamAsync(StationExam stationExam)
         {
             return await _repository.ExecuteAsync(async ctx =>

@@ -17,5 +17,9 @@ public enum EquipmentType
     AudioOutput,
 
     [Description("Микрофон")]
-    AudioInput
+    AudioInput,
+
+    [Description("Устройство воспроизведения")] AudioDevice,
+    [Description("Считыватель")] MagneticReader,
+    [Description("Сетевой сканер")] PrintSnmpScanner
 }

@@ -82,7 +82,7 @@ public abstract class BlankBuilder : IBlankBuilder
 
     protected virtual void AddLeftBarcode(string barcode, bool withoutText = false)
     {
-        PdfBuilder.AddBarcode(barcode, LeftBarcodeLocation.X, LeftBarcodeLocation.Y, withoutText, false, LeftBarcodeSize, scale: true);
+        PdfBuilder.AddBarcode(barcode, LeftBarcodeLocation.X, LeftBarcodeLocation.Y, withoutText, false, LeftBarcodeSize, isEAN13: true);
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ public abstract class BlankBuilder : IBlankBuilder
     /// </summary>
     protected virtual void AddRightBarcode(string barcode, bool withoutText = true)
     {
-        PdfBuilder.AddBarcode(barcode, RightBarcodeLocation.X, RightBarcodeLocation.Y, withoutText, true, RightBarcodeSize, scale: true);
+        PdfBuilder.AddBarcode(barcode, RightBarcodeLocation.X, RightBarcodeLocation.Y, withoutText, true, RightBarcodeSize, isEAN13: true);
     }
 
     protected virtual void AddTestInfo(ExamInfo examInfo)

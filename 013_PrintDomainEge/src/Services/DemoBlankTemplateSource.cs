@@ -23,22 +23,22 @@ internal class DemoBlankTemplateSource : IDemoBlankTemplateSource
 
         switch (blankType)
         {
-            case BlankBarcodeType.DemoRegistration:
+            case BlankBarcodeType.Code128:
                 blankResourceName = $"{ResourceRoot}.ege_demokim_{subjectCode}_BlankR.pdf";
                 defaultBlankResourceName = "Resources.Demo.Blanks.Ege_BlankR.pdf";
                 break;
 
-            case BlankBarcodeType.Demo1stPart:
+            case BlankBarcodeType.Code128A:
                 blankResourceName = $"{ResourceRoot}.ege_demokim_{subjectCode}_Blank1.pdf";
                 defaultBlankResourceName = "Resources.Demo.Blanks.Ege_Blank1.pdf";
                 break;
 
-            case BlankBarcodeType.Demo2ndPart1stSheet:
+            case BlankBarcodeType.Qr:
                 blankResourceName = $"{ResourceRoot}.ege_demokim_{subjectCode}_Blank2.pdf";
                 defaultBlankResourceName = "Resources.Demo.Blanks.Ege_Blank2.pdf";
                 break;
 
-            case BlankBarcodeType.Demo2ndPartAdditional:
+            case BlankBarcodeType.Qr2:
                 blankResourceName = $"{ResourceRoot}.ege_demokim_{subjectCode}_Dop.pdf";
                 defaultBlankResourceName = "Resources.Demo.Blanks.Ege_Dop.pdf";
                 break;

@@ -54,7 +54,7 @@ internal class DemoKimBuilder : IDemoKimBuilder
         // The metadata file is chosen by subject code alone, so every exam with that subject gets
         // the same demo barcodes.
         var xml = await _metadataReader.ReadMetadataStream(examInfo.Subject.SubjectCode);
-        KimMetadata = Serializer.XSerializer.Deserialize<BlankNumbers>(xml);
+        KimMetadata = Kim.Serializer.Serializer.XSerializer.Deserialize<BlankNumbers>(xml);
         return this;
     }
 

@@ -19,14 +19,14 @@ internal class MainPageKimBuilder : IMainPageKimBuilder
         _pdfBuilder
             .Load(template)
             .AddWaterMark(kimNumber)
-            .AddBarcode(kimNumber, 800, 230, isRotated: true, isBorder: true, markLength: 2)
-            .AddBarcode(kimNumber, 590, 20, isRotated: true, isBorder: false, markLength: 2)
-            .AddText($"КИМ № {kimNumber}", 795, 570, isRotated: true, fontSize: 32);
+            .AddBarcode(kimNumber, 800, 230, true, true, 2, false)
+            .AddBarcode(kimNumber, 590, 20, true, true, 2, false)
+            .AddText($"КИМ № {kimNumber}", 795, 570, isRotate90: true, fontSize: 32);
             
         // When order is null, the copy line is left off. For example, order 1 prints "Экземпляр №
         // 1".
         if (order.HasValue)
-            _pdfBuilder.AddText($"Экземпляр № {order}", 550, 580, isRotated: false, fontSize: 16);
+            _pdfBuilder.AddText($"Экземпляр № {order}", 550, 580, isRotate90: false, fontSize: 16);
 
         return _pdfBuilder.ToByteArray();
     }

@@ -16,7 +16,7 @@ public class FullPackageService : Domain.Services.FullPackageService
 
     public FullPackageService(IFullPackageCreator packageCreator, 
         IConfigurationService configurationService,
-        PackageCreator packager,
+        IPackageCreator packager,
         IMapper mapper,
         IRepository<ExamManagementDbContext> repository) :
         base(packageCreator, packager, repository, mapper)

@@ -43,6 +43,13 @@ namespace Scheduler.Core.Enums
         /// Без бланка BO1
         /// </summary>
         [Description("Без бланка BO1")]
-        WithoutBO1
+        WithoutBO1,
+
+        // Set types that the scan, print and report code of each exam version tells apart.
+        Additional, AdditionalStation, Attach, AttachCi, AttachDupl, BarcodeAdditional, BarcodeMath, BarcodeVoice,
+        BasicMath, BlankSetAOrB, Brief, Broken, Chemistry, ChemistryExperimental, Computer, Conflict, DanPsk, Default,
+        EgeOnly, GosPsk, MainDisk, Navigator, OgeOnly, One, Ordinary, PodAuditory, Poly, Primary, Rb1, Rb2a3, RbA,
+        RcoExperts, Set4BlankRegAndCheck, SetRegular, Spare, SpareRecover, Standard, Standart, Three,
+        ThreeAnswersBlankSetAOrB, Training, Unknown, Written
     }
 }

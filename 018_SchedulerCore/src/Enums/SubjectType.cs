@@ -42,6 +42,9 @@ namespace Scheduler.Core.Enums
         /// Сочинение или диктант
         /// </summary>
         [Description("Сочинение или диктант")]
-        SochinenieOrDictant
+        SochinenieOrDictant,
+
+        // Subject kinds that the exam, print and scan code of each exam version tells apart.
+        Audio, Commercial, Computer, Exotic, History, Main, Math, Profile, Specialized, THLanguage
     }
 }

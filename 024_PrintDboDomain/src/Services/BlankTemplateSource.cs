@@ -10,13 +10,13 @@ internal class BlankTemplateSource : BlankTemplateSourceBase, IBlankTemplateSour
     {
         // Approbation and PostponingChin pick one of four names; lookup takes the first resource
         // whose name contains the text.
-        var resourceName = isApprobation && blankKind == BlankKind.PostponingChin
-            ? "AdditionalBlankApprobationChina"
-            : isApprobation && blankKind != BlankKind.PostponingChin
-                ? "AdditionalBlankApprobation"
-                : !isApprobation && blankKind == BlankKind.PostponingChin
-                    ? "AdditionalBlankChina"
-                    : "AdditionalBlank";
+        var resourceName = isApprobation && blankKind == BlankKind.China
+            ? "AdditionalBlankApprobationChina.pdf"
+            : isApprobation && blankKind != BlankKind.China
+                ? "AdditionalBlankApprobation.pdf"
+                : !isApprobation && blankKind == BlankKind.China
+                    ? "AdditionalBlankChina.pdf"
+                    : "AdditionalBlank.pdf";
         
         return await GetTemplateAsync(resourceName);
     }

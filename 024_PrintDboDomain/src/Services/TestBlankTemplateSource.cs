@@ -9,9 +9,9 @@ internal class TestBlankTemplateSource : BlankTemplateSourceBase, ITestBlankTemp
     public async Task<byte[]> GetTemplateAsync(BlankKind blankKind)
     {
         // Test forms ignore approbation; only PostponingChin selects the China variant.
-        var resourceName = blankKind == BlankKind.PostponingChin
-            ? "AdditionalBlankTestChina"
-            : "AdditionalBlankTest";
+        var resourceName = blankKind == BlankKind.Test_China
+            ? "AdditionalBlankTestChina.pdf"
+            : "AdditionalBlankTest.pdf";
         
         return await base.GetTemplateAsync(resourceName);
     }

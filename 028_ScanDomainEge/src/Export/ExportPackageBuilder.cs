@@ -557,7 +557,7 @@ internal class ExportPackageBuilder : IExportPackageBuilder
                     BlankNumber = ++idx,
                     DocName = scan.GetBlankName(),
                     DocType = scan.GetExportBlankType(),
-                    HasBadFormat = scan.BadFormatType != BadformType.None,
+                    HasBadFormat = scan.BadFormatType != BadFormatType.None,
                     SubjectCode = scan.SubjectCode,
                     CurrentRotation = scan.Rotation
                 })

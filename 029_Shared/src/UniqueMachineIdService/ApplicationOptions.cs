@@ -11,8 +11,8 @@ namespace UniqueMachineIdService
         [System.Text.Json.Serialization.JsonPropertyName("dbo2RegistryFileName")]
         public string? Dbo2RegistryFileName { get; set; }
     
-        [System.Text.Json.Serialization.JsonPropertyName("evvetiaNumbersRegistryFileName")]
-        public string? EvvetiaNumbersRegistryFileName { get; set; }
+        [System.Text.Json.Serialization.JsonPropertyName("kimNumbersRegistryFileName")]
+        public string? KimNumbersRegistryFileName { get; set; }
     
     }
 }

@@ -6,7 +6,7 @@ using Scan.Domain.Shared.Models;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
-using ZXing;
+using BarcodeFormat = ZXing.BarcodeFormat;
 
 namespace Scan.Domain.BarcodeReaders;
 internal abstract class BarcodeReaderBase

@@ -2,7 +2,7 @@ using AutoMapper;
 using BarcodeReader.ImageSharp;
 using Microsoft.Extensions.Logging;
 using SixLabors.ImageSharp.PixelFormats;
-using ZXing;
+using BarcodeFormat = ZXing.BarcodeFormat;
 
 namespace Scan.Domain.BarcodeReaders;
 internal class QrReader(

@@ -2,7 +2,6 @@ using Scan.Domain.Shared.Entities;
 using Scan.Domain.Shared.Models;
 using ExamManagement.Domain.Shared.Entities;
 using AutoMapper;
-using Kim.Common.Infrastructure.Extensions;
 using ExamManagement.Domain.Shared.Enums;
 
 

@@ -19,11 +19,17 @@ public abstract class NotificationBuilder
 
     public abstract NotificationBuilder BuildCheckList();
 
-    protected Dictionary<NotificationCode, NotificationState> CheckList { get; set; }
+    protected CheckListDictionary CheckList { get; set; }
 
     protected NotificationBuilder()
     {
-        CheckList = new Dictionary<NotificationCode, NotificationState>();
+        CheckList = new CheckListDictionary();
+    }
+
+    // the check lists chain their Add calls
+    protected class CheckListDictionary : Dictionary<NotificationCode, NotificationState>
+    {
+        public new CheckListDictionary Add(NotificationCode code, NotificationState state) { base.Add(code, state); return this; }
     }
 
     /// <summary>

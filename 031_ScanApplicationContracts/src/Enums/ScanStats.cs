@@ -12,6 +12,8 @@ public enum ScanStats
     /// Description attributes hold the label shown for each stat; keep them when renaming members.
     /// </summary>
     [Description("Все")] All,
+    // no filter: every scan
+    None = All,
 
     [Description("БР")] Registration,
     [Description("БО1")] Answer1,

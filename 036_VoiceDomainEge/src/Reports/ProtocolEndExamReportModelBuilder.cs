@@ -6,6 +6,7 @@ using Voice.Domain.Shared.Models.Export;
 using Voice.Domain.Shared.Models.Report;
 using Voice.Domain.Shared.Reports;
 using Voice.Domain.Shared.Services.ReportBuilders;
+using Answer = Voice.Domain.Shared.Models.Report.Answer;
 
 namespace Voice.Domain.Ege.Reports
 {

@@ -16,8 +16,8 @@ namespace Voice.Domain.Ege.Services
 		{
 			string themeSuffix = theme switch
 			{
-				InstructionTheme.LightBackground => "_light",
-				InstructionTheme.DarkBackground => "_dark",
+				InstructionTheme.Light => "_light",
+				InstructionTheme.Dark => "_dark",
 				InstructionTheme.Default => string.Empty,
 				_ => throw new ArgumentOutOfRangeException(nameof(theme), $"Unexpected theme: {theme}")
 			};

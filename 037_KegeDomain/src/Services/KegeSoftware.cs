@@ -5,7 +5,7 @@ using Kege.Domain.Shared.Entities;
 using Kege.Ef;
 using Kim.Extension;
 using Kim.ProtocolEntities.Enums;
-using Kim.Serializer;
+using Serializer = Kim.Serializer.Serializer;
 using Microsoft.EntityFrameworkCore;
 using Repository.Ef;
 using Softwares = Kege.Application.Contracts.Models.Software.Softwares;

@@ -8,6 +8,7 @@ using Kege.Application.Contracts.Models.Export.CoverDocs;
 using Kege.Application.Contracts.Models;
 using Kege.Domain.Shared.Models.Export;
 using Reports.Application.Models;
+using ExamInfo = Kege.Domain.Shared.Models.Export.ExamInfo;
 
 namespace Kege.Application.Mappings
 {

@@ -11,7 +11,6 @@ using Microsoft.Extensions.Logging;
 using Repository.Ef;
 using Shared.Application.Contracts.Services;
 using Shared.Domain.Contracts.Pdf;
-using Shared.Domain.Models;
 
 namespace Kege.Application.Services;
 
@@ -157,11 +156,18 @@ internal class DemoKimService : IDemoKimService
         }
 
         // Запустить Проводник Windows и открыть директорию файла
-        Process.Start(new ProcessStartInfo()
+        try
         {
-            FileName = workingDirPath,
-            UseShellExecute = true
-        });
+            Process.Start(new ProcessStartInfo()
+            {
+                FileName = workingDirPath,
+                UseShellExecute = true
+            });
+        }
+        catch (System.ComponentModel.Win32Exception e)
+        {
+            _logger.LogWarning($"Не удалось открыть папку {workingDirPath}: {e.Message}");
+        }
     }
 
     public async Task DeleteWorkingDirectory(int examModuleId)

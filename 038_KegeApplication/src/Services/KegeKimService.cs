@@ -16,10 +16,8 @@ using Shared.Domain.Contracts;
 using Shared.Domain.Contracts.Pdf;
 using Shared.Domain.Extensions;
 using Kim.Crypto.Interfaces.Exceptions;
-using Kim.Entities.Enums;
 using Kim.Entities.Packages;
 using Kim.Extension;
-using Kim.Integrations.Contracts.Models;
 using Kim.Integrations.Enums;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
@@ -337,7 +335,14 @@ namespace Kege.Application.Services
                 UseShellExecute = true
             };
 
-            System.Diagnostics.Process.Start(processInfo); // открыть папку в проводнике
+            try
+            {
+                System.Diagnostics.Process.Start(processInfo); // открыть папку в проводнике
+            }
+            catch (System.ComponentModel.Win32Exception e)
+            {
+                _logger.LogWarning($"Не удалось открыть папку {workingDirectory}: {e.Message}");
+            }
         }
 
         public async Task CreateWorkingDirectory(int examModuleId, string kimNumber)
@@ -404,7 +409,7 @@ namespace Kege.Application.Services
             {
                 var latestKim = await ctx.KegeKims
                     .Where(k => k.ExamModuleId == examModuleId && !k.IsFinished)
-                    .OrderByDescending(k => k.CreatedAt)
+                    .OrderByDescending(k => k.CreateDateTime)
                     .FirstOrDefaultAsync()
                     ?? throw new InvalidOperationException("Нет КЕГЭ для данного модуля");
 

@@ -24,6 +24,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Region = Scheduler.Core.Entities.Region;
 using File = Shared.Application.Contracts.Models.File;
+using ICertificatePackageService = ExamManagement.Domain.Shared.Services.ICertificatePackageService;
 
 namespace Kege.Application.Services;
 
@@ -197,7 +198,7 @@ public class PackageService : IPackageService
             foreach (var group in examGroups)
             {
                 Scheduler.Core.Entities.Subject subject = _subjects.First(s => s.SubjectCode == group.Key.SubjectCode);
-                DateTime examDate = DateTime.Parse(group.Key.ExamDate);
+                DateTime examDate = DateTime.ParseExact(group.Key.ExamDate, "dd.MM.yyyy", CultureInfo.InvariantCulture);
 
                 SymmetricKeys.Application.Contracts.Models.SymmetricKeyAuditorium auditory = keyAuditoriums
                     .Where(a => a.Code == group.Key.AuditoriumNumber)

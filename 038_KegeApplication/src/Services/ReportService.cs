@@ -23,26 +23,21 @@ using Kege.Ef;
 using Scheduler.Core.Async;
 using Shared.Domain.Contracts.Pdf;
 using Kege.Domain.Shared.Models.Reportsl;
-using Kege.Application.Contracts.Models.RemoteControl;
 using Kim.ProtocolEntities.Items;
 using Reports.Application.Models;
 using Kege.Domain.Shared.Models.Reports;
 using Kege.Domain.Shared.Models;
 using Shared.Application.Contracts.Enums;
 using Shared.Application.Contracts.Models;
-using Shared.Application.Contracts.Serialize;
 using Shared.Application.Contracts.Services;
 using Shared.Domain.Contracts;
 using AutoMapper;
 using ExamManagement.Application.Contracts.Enums;
 using ExamManagement.Application.Contracts.Models;
 using ExamManagement.Application.Contracts.Services;
-using Kim.Crypto.Pkcs;
 using Kim.Entities;
-using Kim.Entities.Kege;
 using Kim.Extension;
 using Kim.ProtocolEntities.Acts;
-using Kim.QrCode;
 using Kim.Serializer.Serializer;
 using Reports.Application.Services.ReportModel;
 using Reports.Domain.Contracts.Services;
@@ -51,6 +46,8 @@ using Scheduler.Core.Async;
 using Shared.Domain.Contracts;
 using Shared.Domain.Contracts.Pdf;
 using SymmetricKeys.Application.Contracts.Services;
+using ExamInfo = Kege.Domain.Shared.Models.Export.ExamInfo;
+using IReportService = Kege.Application.Contracts.Services.IReportService;
 
 namespace Kege.Application.Services
 {
@@ -237,9 +234,9 @@ namespace Kege.Application.Services
 
             var options = new PrintingOptionsDto
             {
-                Color = ColorType.BlackAndWhite,
-                Quality = QualityType.Highest,
-                Sides = SidesType.OneSizeOnly,
+                Color = ColorType.Monochrome,
+                Quality = QualityType.High,
+                Sides = SidesType.OneSided,
                 NumberOfCopies = 1,
                 Orientation = OrientationType.Portrait
             };
@@ -280,9 +277,9 @@ namespace Kege.Application.Services
             }
             var options = new PrintingOptionsDto
             {
-                Color = ColorType.BlackAndWhite,
-                Quality = QualityType.Highest,
-                Sides = SidesType.OneSizeOnly,
+                Color = ColorType.Monochrome,
+                Quality = QualityType.High,
+                Sides = SidesType.OneSided,
                 NumberOfCopies = 1,
                 Orientation = OrientationType.Portrait
             };

@@ -150,7 +150,7 @@ internal class KimReader : IKimReader
             // FoiV always prints the R barcode, whatever blankSetType is.
             if (_configService.ExamType == ExamType.FoiV)
             {
-                kimItemStructure.BrBlankType = BlankBarcodeType.Blank_R;
+                kimItemStructure.BrBlankType = BlankBarcodeType.Code128;
                 kimItemStructure.BrNumber = blankNumbers.BarcodeR;
             }
             else
@@ -161,11 +161,11 @@ internal class KimReader : IKimReader
                     case BlankSetType.Rb1:
                     case BlankSetType.Rb2a3:
                     case BlankSetType.RbA:
-                        kimItemStructure.BrBlankType = BlankBarcodeType.Blank_R;
+                        kimItemStructure.BrBlankType = BlankBarcodeType.Code128;
                         kimItemStructure.BrNumber = blankNumbers.BarcodeR;
                         break;
                     default:
-                        kimItemStructure.BrBlankType = BlankBarcodeType.Blank_AB;
+                        kimItemStructure.BrBlankType = BlankBarcodeType.Code128A;
                         kimItemStructure.BrNumber = blankNumbers.BarcodeAB;
                         break;
                 }
@@ -175,17 +175,17 @@ internal class KimReader : IKimReader
             // R, AB, C, C2.
             if (!string.IsNullOrEmpty(blankNumbers.BarcodeR) && kimItem.MetaData.BlankR != null)
             {
-                kimItemStructure.Blanks.Add(GetKimBlank(BlankBarcodeType.Blank_R, blankNumbers.BarcodeR, kimItem.MetaData.BlankR, StreamExtension.GetXorResult(identity, blankNumbers.BarcodeR)));
+                kimItemStructure.Blanks.Add(GetKimBlank(BlankBarcodeType.Code128, blankNumbers.BarcodeR, kimItem.MetaData.BlankR, StreamExtension.GetXorResult(identity, blankNumbers.BarcodeR)));
             }
 
             if (!string.IsNullOrEmpty(blankNumbers.BarcodeAB) && kimItem.MetaData.Blank1 != null)
             {
-                kimItemStructure.Blanks.Add(GetKimBlank(BlankBarcodeType.Blank_AB, blankNumbers.BarcodeAB, kimItem.MetaData.Blank1, StreamExtension.GetXorResult(identity, blankNumbers.BarcodeAB)));
+                kimItemStructure.Blanks.Add(GetKimBlank(BlankBarcodeType.Code128A, blankNumbers.BarcodeAB, kimItem.MetaData.Blank1, StreamExtension.GetXorResult(identity, blankNumbers.BarcodeAB)));
             }
 
             if (!string.IsNullOrEmpty(blankNumbers.BarcodeC) && kimItem.MetaData.Blank2 != null)
             {
-                var blank = GetKimBlank(BlankBarcodeType.Blank_C, blankNumbers.BarcodeC, kimItem.MetaData.Blank2, StreamExtension.GetXorResult(identity, blankNumbers.BarcodeC));
+                var blank = GetKimBlank(BlankBarcodeType.Qr, blankNumbers.BarcodeC, kimItem.MetaData.Blank2, StreamExtension.GetXorResult(identity, blankNumbers.BarcodeC));
                 // The C blank exposes the C2 barcode to the UI, even when that barcode is empty.
                 blank.UiLinkedBarcode = blankNumbers.BarcodeC2;
                 kimItemStructure.Blanks.Add(blank);
@@ -195,7 +195,7 @@ internal class KimReader : IKimReader
             {
                 // C2 links straight to the C barcode rather than to an XOR value; an empty C
                 // barcode becomes the zero placeholder.
-                kimItemStructure.Blanks.Add(GetKimBlank(BlankBarcodeType.Blank_C2, blankNumbers.BarcodeC2, kimItem.MetaData.BlankDop, blankNumbers.BarcodeC));
+                kimItemStructure.Blanks.Add(GetKimBlank(BlankBarcodeType.Qr2, blankNumbers.BarcodeC2, kimItem.MetaData.BlankDop, blankNumbers.BarcodeC));
             }
 
             return kimItemStructure;

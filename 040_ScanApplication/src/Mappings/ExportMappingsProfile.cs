@@ -14,6 +14,8 @@ namespace Scan.Application.Mappings
     using ExportScanAuditoriumLog = Scan.Application.Contracts.Models.ScanAuditoriumLog;
 
     using BlankScanAuditorium = Kim.ProtocolEntities.Items.ScanAuditoriumInfo;
+    using ExamInfo = Scan.Domain.Shared.Models.Export.ExamInfo;
+    using StatItem = Scan.Domain.Shared.Models.ScanStatistic.StatItem;
 
     internal class ExportMappingsProfile : AutoMapper.Profile
     {

@@ -9,6 +9,6 @@ internal class NotificationMappingsProfile : Profile
         CreateMap<Domain.Shared.Models.Notifications.NotificationItem, Contracts.Models.NotificationItem>()
             .ForMember(d => d.Message, o => o.MapFrom(s => s.Message))
             .ForMember(d => d.NotificationCode, o => o.MapFrom(s => (int) s.Code))
-            .ForMember(d => d.CanExport, o => o.MapFrom(s => s.State != Domain.Shared.Models.Notifications.NotificationState.New));
+            .ForMember(d => d.CanExport, o => o.MapFrom(s => s.State != Domain.Shared.Enums.NotificationState.New));
     }
 }

@@ -1,6 +1,7 @@
 using AutoMapper;
 using Kim.ProtocolEntities.Items;
 using Scan.Application.Contracts.Models;
+using ScanSessionInfo = Kim.ProtocolEntities.Items.ScanSessionInfo;
 
 namespace Scan.Application.Mappings
 {

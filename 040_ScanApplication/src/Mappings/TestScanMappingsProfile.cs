@@ -1,6 +1,7 @@
 using AutoMapper;
 using Scan.Application.Contracts.Models;
 using Scan.Domain.Shared.Entities;
+using ScanFile = Scan.Application.Contracts.Models.ScanFile;
 
 namespace Scan.Application.Mappings
 {

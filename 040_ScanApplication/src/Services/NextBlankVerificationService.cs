@@ -7,14 +7,11 @@ using System.Threading.Tasks;
 using Kim.Common.Infrastructure.Enums;
 using Microsoft.EntityFrameworkCore;
 using Repository.Ef;
-using Scan.Application.Contracts.Extensions;
 using Scan.Application.Contracts.Models;
 using Scan.Application.Contracts.Services;
 using Scan.Domain.Extensions;
-using Scan.Domain.Shared.Constants;
 using Scan.Domain.Shared.Entities;
 using Scan.Domain.Shared.Extensions;
-using Scan.Domain.Shared.Models.Enums;
 using Scan.Domain.Shared.Models.ScanStatistic;
 
 namespace Scan.Application.Services

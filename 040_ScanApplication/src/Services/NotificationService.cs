@@ -14,6 +14,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Scan.Domain.Shared.Entities;
 using ScanAuditorium = Scan.Domain.Shared.Models.ScanStatistic.ScanAuditorium;
+using INotificationService = Scan.Application.Contracts.Services.INotificationService;
 
 namespace Scan.Application.Services
 {

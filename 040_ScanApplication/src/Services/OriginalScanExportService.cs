@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using AutoMapper;
 using Scan.Domain.Shared.Contracts;
 using ExamManagement.Application.Contracts.Services;
+using IScanService = Scan.Domain.Shared.Contracts.IScanService;
+using Auditorium = Scan.Domain.Shared.Models.Export.Auditorium;
 
 namespace Scan.Application.Services
 {

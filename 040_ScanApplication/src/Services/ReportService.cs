@@ -28,6 +28,9 @@ using SymmetricKeys.Application.Contracts.Services;
 using System.IO;
 using System.Text;
 using EndExamReason = Shared.Application.Contracts.Enums.EndExamReason;
+using IReportService = Scan.Application.Contracts.Services.IReportService;
+using IScanService = Scan.Application.Contracts.Services.IScanService;
+using EquipmentType = ExamManagement.Application.Contracts.Enums.EquipmentType;
 using IPrintingService = Print.Application.Contracts.Services.IPrintingService;
 using ModuleType = ExamManagement.Domain.Shared.Enums.ModuleType;
 
@@ -593,9 +596,9 @@ internal class ReportService : IReportService
     {
         return new PrintingOptionsDto
         {
-            Color = ColorType.Monochome,
+            Color = ColorType.Monochrome,
             Quality = QualityType.High,
-            Sides = SidesType.Duplex,
+            Sides = SidesType.TwoSidedLongEdge,
             NumberOfCopies = 1,
             Orientation = OrientationType.Portrait
         };

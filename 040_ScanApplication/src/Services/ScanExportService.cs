@@ -85,7 +85,7 @@ namespace Scan.Application.Services
 
                     var stats = await _statisticService.GetStatItemsAsync(scanAuditoriumExamId);
                     // Original images and deleted scans are both left out of the package.
-                    var scans = await _scanService.GetDomainScansAsync(scanAuditoriumExamId, includeOriginals: false, includeDeleted);
+                    var scans = await _scanService.GetDomainScansAsync(scanAuditoriumExamId, includeOriginal: false, includeDeleted);
                     var auditorium = _mapper.Map<Scan.Domain.Shared.Models.Export.Auditorium>(scanAuditorium);
                     auditorium = _mapper.Map(stats, auditorium);
                     var auditoriumLogs = _mapper.Map<List<Scan.Domain.Shared.Models.Export.AuditoriumLog>>(changeLog);

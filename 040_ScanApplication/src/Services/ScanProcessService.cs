@@ -19,6 +19,9 @@ using Shared.Application.Contracts.Services;
 using Shared.Domain.Extensions;
 using System.Text.Json;
 using RecognitionApi;
+using RecognitionResult = Scan.Domain.Shared.Models.Recognition.RecognitionResult;
+using FileInfo = System.IO.FileInfo;
+using ScanSession = Scan.Domain.Shared.Entities.ScanSession;
 
 namespace Scan.Application.Services;
 
@@ -134,6 +137,19 @@ internal class ScanProcessService : IScanProcessService
             FileName = fileName,
             FileData = fileData,
             LastWriteTime = DateTime.Now
+        });
+    }
+
+    public async Task ProcessImageAsync(string fileName, string imageFormat, int examModuleId, int scanSessionId)
+    {
+        await ProcessImageAsync(new ProcessImageArgument
+        {
+            ExamModuleId = examModuleId,
+            ScanSessionId = scanSessionId,
+            FileName = fileName,
+            ImageFormat = imageFormat,
+            FileData = await File.ReadAllBytesAsync(fileName),
+            LastWriteTime = File.GetLastWriteTime(fileName)
         });
     }
 

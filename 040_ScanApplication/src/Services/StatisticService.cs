@@ -16,6 +16,8 @@ using Scheduler.Core.Async;
 using Scheduler.Core.Entities;
 using ExamManagement.Application.Contracts.Services;
 using ScanStatList = Scan.Domain.Shared.Models.ScanStatistic.ScanStatList;
+using StatItem = Scan.Domain.Shared.Models.ScanStatistic.StatItem;
+using ScanAuditorium = Scan.Domain.Shared.Models.ScanStatistic.ScanAuditorium;
 
 namespace Scan.Application.Services;
 

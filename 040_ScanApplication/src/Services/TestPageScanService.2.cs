@@ -16,6 +16,7 @@ using Scan.Domain.Shared.Contracts.TestPage;
 using Scan.Domain.Shared.Enums;
 using Scan.Ef;
 using Shared.Application.Contracts.Services;
+using BlankTypeEnum = Kim.Common.Infrastructure.Enums.BlankBarcodeType;
 
 namespace Scan.Application.Services;
 

@@ -13,6 +13,7 @@ using Scan.Domain.Shared.Models.Export;
 using Scan.Ef;
 using Shared.Application.Contracts.Services;
 using DomainModuleType = ExamManagement.Domain.Shared.Enums.ModuleType;
+using IScanService = Scan.Domain.Shared.Contracts.IScanService;
 
 namespace Scan.Application.Services;
 

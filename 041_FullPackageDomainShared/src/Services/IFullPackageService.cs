@@ -1,5 +1,6 @@
 using FullPackage.Domain.Shared.Models;
 using Kim.Entities.Packages;
+using FullPackageMetadata = FullPackage.Domain.Shared.Models.FullPackageMetadata;
 
 namespace FullPackage.Domain.Shared.Services;
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
+using Microsoft.Extensions.Configuration;
 using Voice.Domain.Shared.Services;
 
 namespace Voice.Domain.Services;
@@ -15,11 +16,11 @@ internal class HeaderCryptoService<T> : IHeaderCryptoService<T> where T : class
     private readonly byte[] _cryptoKey;
     private readonly IHeaderSerializer<T> _serializer;
 
-    public HeaderCryptoService(IHeaderSerializer<T> serializer)
+    public HeaderCryptoService(IHeaderSerializer<T> serializer, IConfiguration config)
     {
         _serializer = serializer;
-        _cryptoIv = Convert.FromBase64String("<HEADER_CRYPTO_IV_BASE64>");
-        _cryptoKey = Convert.FromBase64String("<HEADER_CRYPTO_KEY_BASE64>");
+        _cryptoIv = Convert.FromBase64String(config["HEADER_CRYPTO_IV_BASE64"]);
+        _cryptoKey = Convert.FromBase64String(config["HEADER_CRYPTO_KEY_BASE64"]);
     }
 
     public async Task EncryptAsync(T header, Stream stream)

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Voice.Domain.Shared.Models;
 using Voice.Domain.Shared.Services;
+using File = Voice.Domain.Shared.Models.File;
 
 namespace Voice.Domain.Services;
 

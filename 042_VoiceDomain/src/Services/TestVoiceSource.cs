@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Voice.Domain.Shared.Models;
 using Voice.Domain.Shared.Services;
+using File = Voice.Domain.Shared.Models.File;
 
 namespace Voice.Domain.Services;
 

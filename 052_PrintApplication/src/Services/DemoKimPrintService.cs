@@ -72,9 +72,9 @@ internal class DemoKimPrintService : IDemoKimPrintService
             //Для демо-версии принудительно задаём параметры печати
             Color = ColorType.Monochrome,
             Quality = QualityType.Draft,
-            Sides = SidesType.OneSide,
+            Sides = SidesType.OneSided,
             NumberOfCopies = 1,
-            Orientation = OrientationType.Portret
+            Orientation = OrientationType.Portrait
         };
         _printerService.Print(printer, options, "DemoKim", result.Pdf, hostUrlParam, hostErrorPathParam);
         return new PrintKimInfo

@@ -15,6 +15,7 @@ using Print.Application.Contracts.Enums;
 using Print.Application.Contracts.Models;
 using Print.Application.Contracts.Services;
 using Print.Domain.Shared.Enums;
+using PrintKimStatus = Print.Application.Contracts.Enums.PrintKimStatus;
 using Print.Domain.Shared.Models;
 using Print.Domain.Shared.Services;
 using Shared.Application.Contracts.Models;
@@ -106,18 +107,18 @@ internal class PrintKimService : IPrintKimService
         previousNumbers =
             previousNumbers.Except(requests.SelectMany(x => x.UsedKims).Select(x => x.KimNumber));
 
-        var successfulPrintedCount = mainRequest?.UsedKims.Count(i => i.Status == PrintKimStatus.Success) ?? 0;
+        var successfulPrintedCount = mainRequest?.UsedKims.Count(i => i.Status == PrintKimStatus.Printed) ?? 0;
 
         var unsuccessfulPrintCount =
-            mainRequest?.UsedKims.Count(i => i.Status != PrintKimStatus.Success && i.Status != PrintKimStatus.Pending) ?? 0;
+            mainRequest?.UsedKims.Count(i => i.Status != PrintKimStatus.Printed && i.Status != PrintKimStatus.Active) ?? 0;
 
-        var successfulAdditionalPrintedCount = dopRequests.Count(i => i.Status == PrintKimStatus.Success);
+        var successfulAdditionalPrintedCount = dopRequests.Count(i => i.Status == PrintKimStatus.Printed);
 
         var unsuccessfulAdditionalPrintCount =
-            dopRequests.Count(i => i.Status != PrintKimStatus.Success && i.Status != PrintKimStatus.Pending);
+            dopRequests.Count(i => i.Status != PrintKimStatus.Printed && i.Status != PrintKimStatus.Active);
 
-        int count = requests.SelectMany(r => r.UsedKims).Where(p => p.Status == PrintKimStatus.Success).Count();
-        int count1 = requests.SelectMany(r => r.UsedKims).Where(p => p.Status != PrintKimStatus.Success && p.Status != PrintKimStatus.Pending).Count();
+        int count = requests.SelectMany(r => r.UsedKims).Where(p => p.Status == PrintKimStatus.Printed).Count();
+        int count1 = requests.SelectMany(r => r.UsedKims).Where(p => p.Status != PrintKimStatus.Printed && p.Status != PrintKimStatus.Active).Count();
         int participantCount = symmetricKey?.ParticipantCount ?? 0;
         int allowForDopPrint = kimNumbers != null ? Math.Max(participantCount - count, 0) : 0;
 
@@ -140,7 +141,7 @@ internal class PrintKimService : IPrintKimService
             {
                 new()
                 {
-                    Status = PrintKimStatus.Success,
+                    Status = PrintKimStatus.Printed,
                     Count = count
                 },
                 new()

@@ -37,7 +37,7 @@ internal class PrintQueueService : IPrintQueueService
             if (await ctx.KimPrintRequests
                 .Where(r => r.ExamModuleId == examModuleId)
                 .SelectMany(r => r.KimPrints)
-                .AnyAsync(i => i.Status == Print.Domain.Shared.Enums.PrintKimStatus.WrittenToTheStorage))
+                .AnyAsync(i => i.Status == Print.Domain.Shared.Enums.PrintKimStatus.Active))
                 throw new InvalidOperationException("Необходимо подтвердить все ранее отправленные на печать ИК");
 
             // имеются незавершенные очереди печати
@@ -78,7 +78,7 @@ internal class PrintQueueService : IPrintQueueService
             ctx.KimPrintRequests
                 .Where(r => r.ExamModuleId == examModuleId)
                 .SelectMany(r => r.KimPrints)
-                .AnyAsync(i => i.Status == Print.Domain.Shared.Enums.PrintKimStatus.WrittenToTheStorage)
+                .AnyAsync(i => i.Status == Print.Domain.Shared.Enums.PrintKimStatus.Active)
         );
     }
 
@@ -142,7 +142,7 @@ internal class PrintQueueService : IPrintQueueService
                 throw new InvalidOperationException($"KimPrint not found by id {kimPrintId}.");
 
             // когда печать прервана по некоторой причине, устанавливаем перерыв после печати
-            if (entity.Status == Print.Domain.Shared.Enums.PrintKimStatus.Print
+            if (entity.Status == Print.Domain.Shared.Enums.PrintKimStatus.Active
                 && status != PrintKimStatus.Printed
                 && status != PrintKimStatus.BreakAfterPrinting)
             {

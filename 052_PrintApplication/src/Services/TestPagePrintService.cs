@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging;
 using Print.Application.Contracts;
 using Print.Domain.Shared.Enums;
 using Print.Domain.Shared.Models;
+using ExamInfo = Print.Domain.Shared.Models.ExamInfo;
 using ExamManagement.Application.Contracts.Services;
 using ExamManagement.Application.Contracts;
 using System.Text.Json;

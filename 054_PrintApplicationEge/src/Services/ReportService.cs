@@ -85,9 +85,9 @@ internal class ReportService : PrintServices.ReportService
         var printer = await GetPrinterAsync();
         var options = new PrintingOptionsDto
         {
-            Color = ColorType.BlackWhite,
-            Quality = QualityType.Good,
-            Sides = SidesType.TwoSided,
+            Color = ColorType.Monochrome,
+            Quality = QualityType.Normal,
+            Sides = SidesType.TwoSidedLongEdge,
             NumberOfCopies = 1,
             Orientation = OrientationType.Portrait
         };

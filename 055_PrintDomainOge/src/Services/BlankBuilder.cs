@@ -87,13 +87,13 @@ public abstract class BlankBuilder : IBlankBuilder
     
     protected virtual void AddLeftBarcode(string barcode)
     {
-        PdfBuilder.AddBarcode(barcode, LeftBarcodeLocation.X, LeftBarcodeLocation.Y, false, false, LeftBarcodeSize, addText: true);
+        PdfBuilder.AddBarcode(barcode, LeftBarcodeLocation.X, LeftBarcodeLocation.Y, false, false, LeftBarcodeSize, isEAN13: true);
     }
 
     protected virtual void AddRightBarcode(string barcode)
     {
         // The two flags are true here and false for the left barcode.
-        PdfBuilder.AddBarcode(barcode, RightBarcodeLocation.X, RightBarcodeLocation.Y, true, true, RightBarcodeSize, addText: true);
+        PdfBuilder.AddBarcode(barcode, RightBarcodeLocation.X, RightBarcodeLocation.Y, true, true, RightBarcodeSize, isEAN13: true);
     }
     
     protected virtual void AddTestInfo(ExamInfo examInfo)

@@ -62,7 +62,7 @@ internal class DemoKimBuilder : IDemoKimBuilder
         ExamInfo = examInfo;
         // The metadata file is chosen by subject code. A null result is caught only later, in
         // ConfigureKimStructure.
-        KimMetadata = Serializer.XSerializer.Deserialize<BlankNumbers>(await _metadataReader
+        KimMetadata = Kim.Serializer.Serializer.XSerializer.Deserialize<BlankNumbers>(await _metadataReader
             .ReadMetadataStream(examInfo.Subject.SubjectCode));
 
         return this;

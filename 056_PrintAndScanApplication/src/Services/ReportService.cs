@@ -18,6 +18,7 @@ using Print.Application.Contracts.Enums;
 using Print.Application.Contracts.Models;
 using Print.Application.Contracts.Services;
 using Print.Domain.Shared.Enums;
+using PrintKimStatus = Print.Application.Contracts.Enums.PrintKimStatus;
 using Print.Domain.Shared.ReportModels;
 using Print.Domain.Shared.Reports;
 using Reports.Application.Services.PrintProtocol;
@@ -27,7 +28,6 @@ using Scan.Application.Contracts.Models;
 using Scan.Application.Contracts.Services;
 using Scan.Domain.Shared.Contracts;
 using Scan.Domain.Shared.Models.ScanStatistic;
-using Scan.Domain.Shared.ScanStartInfo;
 using Scheduler.Core.Async;
 using Scheduler.Core.Enums;
 using Shared.Application.Contracts.Services;
@@ -38,6 +38,9 @@ using SymmetricKeys.Application.Contracts.Models;
 using SymmetricKeys.Application.Contracts.Services;
 using Auditorium = ExamManagement.Application.Contracts.Models.Auditorium;
 using ScanAuditoriumInfo = Kim.ProtocolEntities.Items.ScanAuditoriumInfo;
+using IReportService = PrintAndScan.Application.Contracts.Services.IReportService;
+using IScanService = Scan.Application.Contracts.Services.IScanService;
+using ScanSessionInfo = Kim.ProtocolEntities.Items.ScanSessionInfo;
 
 namespace PrintAndScan.Application.Services
 {
@@ -147,11 +150,11 @@ namespace PrintAndScan.Application.Services
 
             var options = new PrintingOptionsDto
             {
-                Color = ColorType.monochrome,
-                Quality = QualityType.high,
-                Sides = SidesType.oneSided,
+                Color = ColorType.Monochrome,
+                Quality = QualityType.High,
+                Sides = SidesType.OneSided,
                 NumberOfCopies = 1,
-                Orientation = OrientationType.portrait
+                Orientation = OrientationType.Portrait
             };
 
             var examModule = await _examModulesService.GetExamModuleAsync(examModuleId);

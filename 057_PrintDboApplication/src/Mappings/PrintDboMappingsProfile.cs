@@ -25,7 +25,7 @@ internal class PrintDboMappingsProfile : Profile
         d.Type = s.BlankKind.GetDescription();
         d.Status = s.Status.GetDescription();
         d.Numbers = s.Numbers.Select(n => n.Number).ToList();
-        d.CanConfirm = s.Status == DomainPrintDbo.PrintStatus.WaitingForConfirmation;
+        d.CanConfirm = s.Status == DomainPrintDbo.PrintStatus.Waiting;
         d.CanReject = s.Status != DomainPrintDbo.PrintStatus.Rejected;
       });
   }

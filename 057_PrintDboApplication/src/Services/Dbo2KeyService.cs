@@ -12,6 +12,7 @@ using ExamManagement.Application.Contracts.Services;
 using PrintDbo.Application.Contracts.Models;
 using PrintDbo.Application.Contracts.Services;
 using PrintDbo.Domain.Shared.Entities;
+using Dbo2Key = PrintDbo.Application.Contracts.Models.Dbo2Key;
 using PrintDbo.Ef;
 using Repository.Ef;
 using Shared.Application.Contracts.Models;
@@ -110,22 +111,22 @@ class Dbo2KeyService : IDbo2KeyService
                     Id = g.Key.Id,
                     FileName = g.Key.FileName,
                     IsStandardWaveType = g.Key.IsStandardWaveType,
-                    AllocatedCount = g.Count(i => i.BlankKind == BlankKind.Question),
+                    AllocatedCount = g.Count(i => i.BlankKind == BlankKind.Default),
                     AvailableCount = g.Where(x => !previosnumbers.Contains(x.Number))
                         .Count(
                             i =>
-                                i.BlankKind == BlankKind.Question
+                                i.BlankKind == BlankKind.Default
                                 && printedKeysQuery
-                                    .Where(p => p.BlankKind == BlankKind.Question)
+                                    .Where(p => p.BlankKind == BlankKind.Default)
                                     .All(p => p.Number != i.Number)
                         ),
-                    ChinaAllocatedCount = g.Count(i => i.BlankKind == BlankKind.Answer),
+                    ChinaAllocatedCount = g.Count(i => i.BlankKind == BlankKind.China),
                     ChinaAvailableCount = g.Where(x => !previosnumbers.Contains(x.Number))
                         .Count(
                             i =>
-                                i.BlankKind == BlankKind.Answer
+                                i.BlankKind == BlankKind.China
                                 && printedKeysQuery
-                                    .Where(p => p.BlankKind == BlankKind.Answer)
+                                    .Where(p => p.BlankKind == BlankKind.China)
                                     .All(p => p.Number != i.Number)
                         ),
                 })
@@ -229,7 +230,7 @@ class Dbo2KeyService : IDbo2KeyService
         }
         catch (Exception)
         {
-            throw new InvalidOperationException(Dbo2KeyLoadStatus.InvalidKeyFormat.GetDescription(", "));
+            throw new InvalidOperationException(Dbo2KeyLoadStatus.FormatError.GetDescription(", "));
         }
     }
 
@@ -241,17 +242,17 @@ class Dbo2KeyService : IDbo2KeyService
 
         if (station.RegionCode != key.RegionCode)
         {
-            throw new InvalidOperationException(Dbo2KeyLoadStatus.WrongRegionCode.GetDescription(", "));
+            throw new InvalidOperationException(Dbo2KeyLoadStatus.RegionError.GetDescription(", "));
         }
 
         if (station.StationCode != key.StationCode)
         {
-            throw new InvalidOperationException(Dbo2KeyLoadStatus.WrongStationCode.GetDescription(", "));
+            throw new InvalidOperationException(Dbo2KeyLoadStatus.StationError.GetDescription(", "));
         }
 
         if (cuHash != key.ComputerUniqueHash)
         {
-            throw new InvalidOperationException(Dbo2KeyLoadStatus.WrongComputerHash.GetDescription(", "));
+            throw new InvalidOperationException(Dbo2KeyLoadStatus.RegistrationError.GetDescription(", "));
         }
     }
 }

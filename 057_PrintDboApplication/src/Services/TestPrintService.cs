@@ -66,10 +66,10 @@ internal class TestPrintService : ITestPrintService
 
     var options = new PrintingOptionsDto
     {
-      Color = ColorType.Grayscale,
+      Color = ColorType.Monochrome,
       Quality = QualityType.Draft,
       Orientation = OrientationType.Portrait,
-      Sides = SidesType.TwoSided,
+      Sides = SidesType.TwoSidedLongEdge,
       NumberOfCopies = 1
     };
     var inputPrinter = _mapper.Map<PrinterDto>(equipment);

@@ -2,7 +2,6 @@ using System.Text.Json;
 using AutoMapper;
 using Crypto.Application.Contracts.Services;
 using Data.Transfer.Enities;
-using Data.Transfer.Enities.Reports;
 using Kim.Common.Infrastructure;
 using Kim.Common.Infrastructure.Enums;
 using Kim.Common.Infrastructure.MetaData;

@@ -3,5 +3,7 @@ namespace Scan.Domain.Shared.Enums;
 public enum BlankOrientationType
 {
     Landscape,
-    Portrait
+    Portrait,
+    Horizontal = Landscape,
+    Vertical = Portrait
 }

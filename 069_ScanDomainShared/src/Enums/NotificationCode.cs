@@ -27,5 +27,23 @@ public enum NotificationCode
     OtherRegionOrStation = 22,
     QrNotFound = 23,
     EanNotFound = 24,
-    RecognitionError = 25
+    RecognitionError = 25,
+    // the names the notification builders use for the same codes
+    NoFullWorks = FullWorks, AllIncompleteWorks = NotFullWorks, FooterMissing = MissingVed,
+    NotRecognizedImages = UnknownImages, Doubles = Duplicates, IncorrectWorks = OtherSubject, OutOfPps = Blanks,
+    UnfilledBo2 = MissingDop, AuditoryAltForms = NotFullMash, AltFormMissing = MissingRequiredForms,
+    BadImages = BadFormat, Bo2Count = MismatchBlanks, NewCommentsBadImeges = BadFormatWithoutComment,
+    KimCountAndAuditoryCheck = MismatchFullWorks, PrintInStation = NotEverythingPrintedWasScanned,
+    OtherComputerPrints = OtherStation, Bo2Sequence = WrongSequence, PpsAltForms = StaffForms,
+    PpsInAuditoryForms = AuditoriumForms, IncorrectGeometryImages = WrongGeometry, NotProcessedImages = RecognitionError,
+
+    // codes that only the check lists of each exam version name
+    BadRecognizeSeries = RecognitionError + 1, BadRecognizeNumber, Blacklist, DoubleScan, SubjectCodeMismatch,
+    UnknownVariant, PersonalCodeNotExists, ExitDone, NoBlank, BackScanner, NoPhoto,
+    FormatSpecificationMismatch, ExamEnded, AcceptedToScan, StaffSubjectCodeMismatch, IgnoringBlankEmptiness,
+    StrikethroughStaff, StaffCodeNotExists, ImperfectWorkDetected, EmptyImage, UnknownImageType,
+    BlankOtherAudience, OtherRegionOrAuditorium, OtherGexamCode, EmptyDboBlank, BlankPageMissing, MissingForm,
+    MissingRequierdForm, ZeroQr, ZeroQrNull, ZeroCodeNull, BlankGeometryError, NotRecognize, HeadquarterBlank,
+    BlankSetIncomplete, Other, AttendanceRecordScheduleAbsent, FillingError, NotTranscribed, ZeroCount,
+    NotScanned
 }

@@ -4,6 +4,8 @@ namespace Shared.Application.Contracts.Enums
     {
         None,
         Gost,
-        Rsa
+        Rsa,
+        EgeGost,
+        КриптоПро
     }
 }

@@ -5,5 +5,8 @@ public enum EndExamReason
     Standard,
     Reserve,
     Absence,
-    Technical
+    Technical,
+    Break,
+    // the normal end, as ScanApi's protocol routes name it
+    Success = Standard
 }

@@ -6,7 +6,7 @@ namespace Shared.Ef.Extensions
 {
 public static class DbNameExtensions
 {
-    public static string BuildConnectionString(string dbPath, string dbName, string pass)
+    public static string BuildConnectionString(this string dbPath, string dbName, string pass)
     {
         // Lets configured paths use "/" on any platform by rejoining the parts with the native
         // separator.

@@ -4,6 +4,7 @@ using AutoMapper;
 using Kim.Crypto.Infrastructure.KeyExchangeItems.KeyExchangeEntities;
 using SymmetricKeys.Application.Contracts.Models;
 using SymmetricKeys.Domain.Shared.Entities;
+using KeyExchange = SymmetricKeys.Domain.Shared.Entities.KeyExchange;
 
 namespace SymmetricKeys.Application.Mappings;
 

@@ -19,6 +19,7 @@ using SymmetricKeys.Domain.Shared.Services;
 using SymmetricKeys.Ef;
 using Crypto.Application.Contracts.Services;
 using FileInfo = FileStorage.Application.Contracts.Models.FileInfo;
+using File = System.IO.File;
 using ISymmetricKeyService = SymmetricKeys.Application.Contracts.Services.ISymmetricKeyService;
 using SymmetricKey = SymmetricKeys.Application.Contracts.Models.SymmetricKey;
 using KeyExchange = Kim.Crypto.Infrastructure.KeyExchangeItems.KeyExchangeEntities.KeyExchange;
@@ -383,15 +384,15 @@ namespace SymmetricKeys.Application.Services
                 // Exchanges:
                 ctx.KeyExchanges.RemoveRange(key.KeyExchanges);
 
-                // File:
-                await _fileService.DeleteFileAsync(key.FileId);
-
                 // Entity:
                 ctx.RemoveRange(key);
 
                 // Save changes:
                 await ctx.SaveChangesAsync();
                 await tran.CommitAsync();
+
+                // File (after the commit: the file service writes through its own connection):
+                await _fileService.DeleteFileAsync(key.FileId);
             });
         }
 

@@ -8,6 +8,7 @@ using Voice.Domain.Shared.Models;
 using Voice.Domain.Shared.Models.Export;
 using Voice.Domain.Shared.Models.Report;
 using VoiceAnswer = Voice.Domain.Shared.Models.VoiceAnswer;
+using Answer = Voice.Domain.Shared.Models.Report.Answer;
 using VoiceAuditorium = Voice.Domain.Shared.Models.VoiceAuditorium;
 
 namespace Voice.Application.Mappings;
@@ -28,6 +29,7 @@ internal class ReportMappingsProfile : Profile
             .ForMember(d => d.LoadDate, o => o.MapFrom(s => s.LoadDate));
 
         CreateMap<CertPackage, CertPackageInfo>();
+        CreateMap<Crypto.Application.Contracts.Models.TokenCertificate, Kim.ProtocolEntities.Acts.CertificateInfo>();
 
         #region DataPackage
 

@@ -10,6 +10,7 @@ using Print.Application.Contracts.Models;
 using Print.Application.Contracts.Services;
 using Print.Domain.Shared.Enums;
 using Repository.Ef;
+using Voice.Ef;
 using Voice.Application.Contracts.Models;
 using Voice.Application.Contracts.Services;
 using Voice.Domain.Shared.Entities;
@@ -17,6 +18,8 @@ using Voice.Domain.Shared.Services;
 using Voice.Domain.Shared.Services.ReportBuilders;
 using ExamManagement.Application.Contracts.Models;
 using ExamManagement.Application.Contracts.Services;
+using ExamManagement.Application.Contracts.Enums;
+using IReportService = Voice.Application.Contracts.Services.IReportService;
 using Voice.Domain.Shared.Models;
 using Crypto.Application.Contracts.Models;
 using SymmetricKeys.Application.Contracts.Models;
@@ -28,8 +31,8 @@ using Kim.ProtocolEntities.Protocols;
 using Kim.Serializer.Serializer;
 using Scheduler.Core.Async;
 using Voice.Domain.Shared.Models.Export;
-using PackageInfo = Voice.Application.Contracts.Models.PackageInfo;
-using ComputerInfo = Kim.ProtocolEntities.Protocols.ComputerInfo;
+using ComputerInfo = Kim.Common.Infrastructure.Entities.ComputerInfo;
+using EndExamReason = Shared.Application.Contracts.Enums.EndExamReason;
 using KeyUploadInfo = Voice.Domain.Shared.Models.Export.KeyUploadInfo;
 using Kim.Common.Infrastructure.Enums;
 using Shared.Application.Contracts.Enums;
@@ -151,9 +154,9 @@ class ReportService : IReportService
 
         var options = new PrintingOptionsDto
         {
-            Color = ColorType.Grayscale,
+            Color = ColorType.Monochrome,
             Quality = QualityType.High,
-            Sides = SidesType.OneSide,
+            Sides = SidesType.OneSided,
             NumberOfCopies = 1,
             Orientation = OrientationType.Portrait
         };
@@ -226,9 +229,9 @@ class ReportService : IReportService
 
         var options = new PrintingOptionsDto
         {
-            Color = ColorType.Grayscale,
+            Color = ColorType.Monochrome,
             Quality = QualityType.High,
-            Sides = SidesType.OneSide,
+            Sides = SidesType.OneSided,
             NumberOfCopies = 1,
             Orientation = OrientationType.Portrait
         };
@@ -236,7 +239,7 @@ class ReportService : IReportService
         var examInfo = await GetExamInfo(examModuleId);
 
         byte[] bytes;
-        if (endExamReason is EndExamReason.NoReason)
+        if (endExamReason is EndExamReason.Standard)
         {
             bytes = await GenerateEndExamProtocol(examInfo);
         }
@@ -253,7 +256,7 @@ class ReportService : IReportService
         var examInfo = await GetExamInfo(examModuleId);
 
         byte[] bytes;
-        if (endExamReason is EndExamReason.NoReason)
+        if (endExamReason is EndExamReason.Standard)
         {
             bytes = await GenerateEndExamProtocol(examInfo);
         }
@@ -360,7 +363,7 @@ class ReportService : IReportService
         var participants = await GetWorksAsync(examModuleId);
 
         var endExamReason = _mapper.Map<Kim.Common.Infrastructure.Enums.EndExamReason>(protocol?.EndExamReason
-                                                                                       ?? Shared.Application.Contracts.Enums.EndExamReason.NoReason);
+                                                                                       ?? Shared.Application.Contracts.Enums.EndExamReason.Standard);
         
         var journal = _journalBuilder
             .AddAppVersion(appVersion)

@@ -16,6 +16,8 @@ using Voice.Domain.Shared.Models.Export;
 using Voice.Domain.Shared.Services;
 using Voice.Ef;
 using LogLevel = Voice.Domain.Shared.Enums.LogLevel;
+using VoiceRecord = Voice.Domain.Shared.Entities.VoiceRecord;
+using Record = Voice.Domain.Shared.Models.Export.Record;
 
 namespace Voice.Application.Services;
 
@@ -93,7 +95,7 @@ internal class VoiceExportService : IVoiceExportService
                 .Select(i => new
                 {
                     VoiceKim = i,
-                    Records = i.VoiceRecords.Where(r => r.RecordType == RecordType.Voice).ToList()
+                    Records = i.VoiceRecords.Where(r => r.RecordType == RecordType.Answer).ToList()
                 })
                 .Select(x => new VoiceExamExportItem
                 {
@@ -164,7 +166,7 @@ internal class VoiceExportService : IVoiceExportService
                     {
                         Time = r.StartTime,
                         LogLevel = LogLevel.Info,
-                        State = VoiceKimState.StartVoiceRecognition,
+                        State = VoiceKimState.SoundRecorder,
                         Message = $"Record('{r.VoiceKim.KimNumber}', '{r.VoiceKim.VariantNumber}', False, {r.TaskNumber}, {GetDuration(r):hh\\:mm\\:ss})"
                     });
                     
@@ -172,7 +174,7 @@ internal class VoiceExportService : IVoiceExportService
                     {
                         Time = r.StartTime,
                         LogLevel = LogLevel.Info,
-                        State = VoiceKimState.StopVoiceRecognition,
+                        State = VoiceKimState.FileRecord,
                         Message = $"AddRecord('{r.VoiceKim.KimNumber}', '{r.VoiceKim.VariantNumber}', False, {r.TaskNumber}, {r.StartTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture)})"
                     });
 

@@ -10,7 +10,7 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Logging;
 using Repository.Ef;
 using Shared.Application.Contracts.Services;
-using Voice.Application.Contracts.Exceptions;
+using Shared.Domain.Extensions;
 using Kim.Crypto.Interfaces.Exceptions;
 using Voice.Application.Contracts.Models;
 using Voice.Application.Contracts.Models.Kim;
@@ -22,6 +22,7 @@ using Voice.Ef;
 using Kim.ValidationMessage;
 using KimAudio = Voice.Domain.Shared.Models.Kim.KimAudio;
 using VoiceRecord = Voice.Application.Contracts.Models.VoiceRecord;
+using Task = System.Threading.Tasks.Task;
 
 namespace Voice.Application.Services;
 
@@ -376,7 +377,7 @@ internal class VoiceKimService : IVoiceKimService
             var records = await ctx.VoiceRecords
                 .Where(r => r.VoiceKim.ExamModuleId == examModuleId)
                 .Where(r => r.VoiceKim.KimNumber == kimNumber)
-                .Where(r => !answersOnly || r.RecordType == Contracts.Enums.RecordType.Answer)
+                .Where(r => !answersOnly || r.RecordType == Domain.Shared.Enums.RecordType.Answer)
                 .Select(r => new VoiceKimRecord
                 {
                     Id = r.Id,
@@ -396,7 +397,7 @@ internal class VoiceKimService : IVoiceKimService
             var records = await ctx.VoiceRecords
                 .Where(r => r.VoiceKim.ExamModuleId == examModuleId)
                 .Where(r => r.VoiceKim.KimNumber == kimNumber)
-                .Where(r => r.RecordType == Contracts.Enums.RecordType.KimNumber)
+                .Where(r => r.RecordType == Domain.Shared.Enums.RecordType.KimNumber)
                 .Select(r => new VoiceKimRecord
                 {
                     Id = r.Id,
@@ -556,9 +557,9 @@ internal class VoiceKimService : IVoiceKimService
 
         var number = args.StepType switch
         {
-            Contracts.Enums.StepType.Start => "start",
+            Contracts.Enums.StepType.ReadyToStart => "start",
             Contracts.Enums.StepType.StartSpeaking => "Start_speaking_please",
-            Contracts.Enums.StepType.End => "The_test_is_over_thank_you",
+            Contracts.Enums.StepType.Finish => "The_test_is_over_thank_you",
             Contracts.Enums.StepType.Task => $"Task_N{args.Number}",
             Contracts.Enums.StepType.Question => $"Question_{args.Number}"
         };

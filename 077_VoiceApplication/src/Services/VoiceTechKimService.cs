@@ -6,6 +6,7 @@ using Voice.Application.Contracts.Models;
 using Voice.Application.Contracts.Services;
 using Voice.Domain.Shared.Entities;
 using Voice.Ef;
+using VoiceTechKim = Voice.Application.Contracts.Models.VoiceTechKim;
 
 namespace Voice.Application.Services;
 

@@ -14,6 +14,6 @@ public static class CryptoServiceCollectionExtensions
         services.AddAutoMapper(executingAssembly);
         services.AddSingleton<ICspMessage, CspMessage>();
 
-        services.AddSingleton<ICryptoService, Services.CryptoService>();
+        services.AddSingleton<Contracts.Services.ICryptoService, Services.CryptoService>();
     }
 }

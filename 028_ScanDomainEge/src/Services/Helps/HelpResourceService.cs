@@ -5,7 +5,7 @@ namespace Scan.Domain.Ege.Services.Helps;
 
 internal class HelpResourceService : Scan.Domain.Services.Helps.HelpResourceService
 {
-    public override string ResourceFolderPath => "Scanner.Domain.Ege.Resources";
+    public override string ResourceFolderPath => "Scan.Domain.Ege.Resources";
 
     /// <summary>
     /// The module is never consulted; only the blank set type and the staff flag choose the file.

@@ -87,15 +87,19 @@ class BlankConfiguration : IBlankConfiguration
         switch (subject.BlankSetType)
         {
             case BlankSetType.Ordinary:
+            case BlankSetType.BasicMath: // the schedule's name of the set
                 {
                     return BlankBarcodeType.FormNumber | BlankBarcodeType.BlankNumber;
                 }
             case BlankSetType.Brief:
             case BlankSetType.Poly:
+            case BlankSetType.Kege:
+            case BlankSetType.Voice:
                 {
                     return BlankBarcodeType.FormNumber;
                 }
             case BlankSetType.Training:
+            case BlankSetType.Written:
                 {
                     // When this value reaches the room or test stats builders, having all three
                     // Datamatrix bits is what turns on the defect counters and the missing-blank

@@ -1,7 +1,7 @@
 using ExamManagement.Domain.Shared.Enums;
 using Microsoft.Extensions.Logging;
 using Shared.Application.Contracts.Services;
-using Shared.Domain.Contracts.Services;
+using Shared.Domain.Contracts;
 
 namespace Scan.Domain.Ege.Services.TestForms;
 

@@ -3,6 +3,7 @@ using Kim.Common.Infrastructure.Enums;
 using Scan.Domain.Shared.Contracts.BlankTypeDetector;
 using Scan.Domain.Shared.Enums;
 using Scan.Domain.Shared.Models;
+using Shared.Domain.Extensions;
 
 namespace Scan.Domain.Services.BlankTypeDetector;
 

@@ -21,10 +21,9 @@ public abstract class HelpResourceService : IHelpResourceService
         if (string.IsNullOrEmpty(resourceName))
             return string.Empty;
 
-        var resFile = Path.Combine(ResourceFolderPath, resourceName);
-        // This is the assembly that holds this base class, so derived classes elsewhere still read
-        // from here.
-        var assembly = Assembly.GetExecutingAssembly();
+        var resFile = $"{ResourceFolderPath}.{resourceName}";
+        // The help files are embedded in the assembly of the exam version's derived class.
+        var assembly = GetType().Assembly;
         await using var stream = assembly.GetManifestResourceStream(resFile);
         if (stream == null)
             return string.Empty;

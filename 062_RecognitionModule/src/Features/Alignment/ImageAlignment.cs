@@ -62,7 +62,7 @@ namespace RecognitionModule.Features.Alignment
 
                         // The alignment ratio is computed again here, from SIFT output and the
                         // template prepared the same way.
-                        Mat processedResult = _af.PrepareImage(DecodeByteImage(result.ProcessedImage), cfg, false, true);
+                        Mat processedResult = _af.PrepareImage(result.ProcessedImage.DecodeByteImage(), cfg, false, true);
                         Mat processedTemplate = _af.PrepareImage(template, cfg, true, true);
                         result.AlignmentRatio = _metrics.Calculate(processedResult, processedTemplate);
                     }

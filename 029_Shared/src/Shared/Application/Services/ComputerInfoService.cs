@@ -8,6 +8,7 @@ using Microsoft.Extensions.Logging;
 using Shared.Application.Contracts.Models;
 using Shared.Application.Contracts.Services;
 using Shared.Domain.Extensions;
+using File = System.IO.File;
 
 namespace Shared.Application.Services;
 

@@ -4,6 +4,8 @@ using RecognitionModule.Core.Configuration;
 using RecognitionModule.Core.Logging;
 using RecognitionModule.Core.Utilities;
 using RecognitionModule.Features.Binarization;
+using BarcodeDetector = RecognitionModule.Core.Utilities.BarcodeDetector;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 namespace RecognitionModule.Features.Alignment.Helpers
 {
@@ -231,7 +233,7 @@ namespace RecognitionModule.Features.Alignment.Helpers
         internal void AnalyzeHomography(Mat H, InternalLogger _logger, Guid operationId)
         {
             Mat identity = Mat.Eye(3, 3, MatType.CV_64FC1);
-            double diffNorm = Cv2.Norm(H - identity, NormTypes.Inf);
+            double diffNorm = Cv2.Norm(H - identity, NormTypes.INF);
 
             // Вычисление трансляции, масштаба, угла
             double tx = H.At<double>(0, 2);

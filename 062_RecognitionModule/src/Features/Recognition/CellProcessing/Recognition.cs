@@ -136,11 +136,11 @@ namespace RecognitionModule.Features.Recognition.CellProcessing
             }
 
             var symbol = ResultProcessing.NeuralResultProcessing(
-                percentage: prediction.Predict(item.ImageToProcess, _session),
+                results: prediction.Predict(item.ImageToProcess, _session),
                 field: field,
                 config: config,
                 tasks: tasks,
-                expectedValue: expectedValue);
+                EV: expectedValue);
 
             return new IntermediateResultSymbol
             {

@@ -5,11 +5,8 @@ using Microsoft.Extensions.Logging;
 
 using RecognitionModule.Core.Configuration;
 using RecognitionModule.Core.Enums;
-using RecognitionModule.Core.Exceptions;
-using RecognitionModule.Core.Logger;
 using RecognitionModule.Core.Utilities;
 using RecognitionModule.Features.Cropping.Models;
-using RecognitionModule.Features.Purification;
 using RecognitionModule.Features.Recognition.CellProcessing;
 using RecognitionModule.Features.Recognition.Models;
 

@@ -33,7 +33,7 @@ namespace RecognitionModule.Features.Recognition.Neural
             {
                 reshapedImage.ConvertTo(floatImage, MatType.CV_32F);
                 floatImage /= 255.0; // Нормализация в диапазон [0, 1].
-                floatImage -= 0.5;    // Сдвиг в диапазон [-0.5, 0.5].
+                floatImage -= new Scalar(0.5);    // Сдвиг в диапазон [-0.5, 0.5].
                 // Together these map 0 to -1 and 255 to 1. For example, 128 becomes (128/255 -
                 // 0.5)/0.5 ≈ 0.004.
                 floatImage /= 0.5;

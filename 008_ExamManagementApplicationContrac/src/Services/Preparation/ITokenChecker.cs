@@ -1,0 +1,5 @@
+namespace ExamManagement.Application.Contracts.Services.Preparation;
+
+public interface ITokenChecker : IChecklistItemChecker
+{
+}

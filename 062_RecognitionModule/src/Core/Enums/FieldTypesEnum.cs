@@ -1,0 +1,11 @@
+namespace RecognitionModule.Core.Enums
+{
+    /// <summary>Тип поля бланка</summary>
+    public enum FieldTypesEnum
+    {
+        WithCells,
+        WithoutCells,
+        Checkbox,
+        Signature
+    }
+}

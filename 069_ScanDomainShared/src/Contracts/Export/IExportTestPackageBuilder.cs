@@ -1,0 +1,5 @@
+namespace Scan.Domain.Shared.Contracts.Export;
+
+public interface IExportTestPackageBuilder : IExportPackageBuilder
+{
+}

@@ -1,0 +1,7 @@
+using ExamManagement.Application.Contracts.Services.Preparation;
+
+namespace Voice.Application.Contracts.Services.Preparation;
+
+public interface IVoiceTechKimChecker : IChecklistItemChecker
+{
+}

@@ -1,0 +1,12 @@
+using FileStorage.Domain.Entities;
+using Microsoft.EntityFrameworkCore;
+
+namespace FileStorage.Ef.Extensions;
+
+/// <summary>
+/// A context that holds the Files table, as FileService needs it.
+/// </summary>
+public interface IFileStorageContext
+{
+    DbSet<Files> Files { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Audio.Application.Contracts.Enums;
+
+public enum PlaybackEvents
+{
+    Playback,
+    Stop
+}

@@ -1,0 +1,7 @@
+using ExamManagement.Application.Contracts.Services.Preparation;
+
+namespace Audio.Application.Contracts.Services;
+
+public interface IAudioChecker : IChecklistItemChecker
+{
+}

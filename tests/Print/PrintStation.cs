@@ -1,0 +1,94 @@
+extern alias MachineId;
+using ExamManagement.Application.Contracts.Enums;
+using ExamManagement.Application.Contracts.Models;
+using ExamManagement.Application.Contracts.Services;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Print.Application.Ege;
+using Print.Domain.Ege;
+using Print.Ef;
+using PrintAndScan.Application;
+using PrintDbo.Application;
+using PrintDbo.Domain;
+using PrintDbo.Ef;
+using ApplicationOptions = Shared.Application.Contracts.Models.ApplicationOptions;
+using Tests.ExamManagement;
+
+namespace Tests.Print;
+
+/// <summary>
+/// The exam station with the print areas registered as App.Configuration.Ege joins them, the
+/// machine-id service (print register, CUPS check) on a real port, and the CUPS queue "exam" of
+/// .ci/run, whose device is the file <see cref="PrintFile"/>.
+/// </summary>
+public sealed class PrintStation : IDisposable
+{
+    public const string Printer = "exam", PrintFile = "/tmp/exam-print.prn";
+    public readonly ExamStation Exam;
+    private readonly WebApplicationFactory<MachineId::Program> _umi;
+    private readonly string _dir = Directory.CreateTempSubdirectory("print-").FullName;
+
+    /// <param name="configure">more registrations of the test</param>
+    public PrintStation(Action<IServiceCollection> configure = null)
+    {
+        var dir = _dir;
+        File.WriteAllText(Path.Combine(dir, "cupsd.conf"), "PreserveJobFiles No\nPreserveJobHistory No\n");
+        _umi = new WebApplicationFactory<MachineId::Program>().WithWebHostBuilder(b => b
+            .UseSetting("ApplicationOptions:HiddenFolder", Path.Combine(dir, "hidden"))
+            .UseSetting("CupsConfigFile", Path.Combine(dir, "cupsd.conf"))
+            .UseSetting("Urls", "http://127.0.0.1:0"));
+        _umi.UseKestrel(0);
+        _umi.StartServer();
+        var umiUrl = _umi.CreateClient().BaseAddress!.ToString();
+        Exam = new ExamStation((s, c) =>
+        {
+            s.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddConfiguration(c)
+                .AddInMemoryCollection(new Dictionary<string, string> { ["UmiWebApiBaseUrl"] = umiUrl }).Build());
+            s.ConfigurePrintEge();
+            s.ConfigurePrintDomainEge();
+            s.ConfigurePrintEf(c);
+            s.ConfigurePrintAndScanApp();
+            s.ConfigurePrintDboApp();
+            s.ConfigurePrintDboDomain();
+            s.ConfigurePrintDboEf(c);
+            configure?.Invoke(s);
+            s.Configure<ApplicationOptions>(o =>
+            {
+                o.Dbo2RegistryFileName = ".syscache2";
+                o.KimNumbersRegistryFileName = ".syscachek";
+            });
+        });
+        Exam.SaveStationAsync().GetAwaiter().GetResult();
+    }
+
+    public T Get<T>() => Exam.Get<T>();
+
+    public Task SavePrinterAsync() => Get<IEquipmentService>().SaveEquipmentAsync(new Equipment
+    {
+        EquipmentType = EquipmentType.Printer, Name = Printer, SysName = "", ChangeDate = DateTime.Now
+    });
+
+    /// <summary>Runs the print and waits (up to 30 s) for CUPS to write the job into the queue's file.</summary>
+    public static async Task<byte[]> PrintedAsync(Func<Task> print)
+    {
+        File.Delete(PrintFile);
+        await print();
+        for (var i = 0; i < 300 && !File.Exists(PrintFile); i++)
+            await Task.Delay(100);
+        await Task.Delay(500);
+        return await File.ReadAllBytesAsync(PrintFile);
+    }
+
+    public void Dispose()
+    {
+        Exam.Dispose();
+        _umi.Dispose();
+        Directory.Delete(_dir, true);
+    }
+}
+
+/// <summary>The tests that print share the one CUPS file, so they run one after another.</summary>
+[CollectionDefinition("cups", DisableParallelization = true)]
+public class CupsCollection;
