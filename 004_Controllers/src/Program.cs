@@ -1,13 +1,16 @@
+using App.Configuration.Ege;
+using ExamManagement.Ef.Migration;
 using Microsoft.AspNetCore.Mvc;
 using System.Text.Json.Serialization;
 
 class Program
 {
-    static void Main(string[] args)
+    static async Task Main(string[] args)
     {
         var builder = WebApplication.CreateBuilder(args);
 
         builder.Services.AddMemoryCache();
+        builder.Services.ConfigureAppEge(builder.Configuration);
 
         builder.Services.AddControllers().AddJsonOptions(o =>
         {
@@ -32,6 +35,8 @@ class Program
         });
 
         var app = builder.Build();
+        await app.Services.UseExamManagementDbMigration();
+        await app.Services.GrandFolderPermissionsAsync();
 
         if (app.Environment.IsDevelopment())
         {

@@ -45,7 +45,8 @@ namespace Scan.Application
             services.AddScoped<IActivationCodeService, ActivationCodeService>();
             services.AddScoped<Contracts.Services.IScannerOptionsService, ScannerOptionsService>();
             services.AddScoped<IGridTemplateService, GridTemplateService>();
-            services.AddScoped<IScanningService, ScanningService>();
+            // the scanner, its queue and file watcher come from the program that scans (AddScanningInfrastructure)
+            services.AddScoped<IScanningService>(sp => ActivatorUtilities.CreateInstance<ScanningService>(sp));
             services.AddScoped<IHelpService, HelpService>();
 
             // Фоновые задачи

@@ -1,16 +1,19 @@
+using App.Configuration.Ege;
+using ExamManagement.Ef.Migration;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using PrintDboApi.Controllers;
 
-ProcessArgs(args);
+await ProcessArgs(args);
 return;
 
-static void ProcessArgs(string[] args)
+static async Task ProcessArgs(string[] args)
 {
   var builder = WebApplication.CreateBuilder(args);
 
   // Add services to the container.
   builder.Services.AddMemoryCache();
+  builder.Services.ConfigureAppEge(builder.Configuration);
 
   builder.Services.AddControllers().AddJsonOptions(o =>
   {
@@ -30,6 +33,8 @@ static void ProcessArgs(string[] args)
   );
 
   var app = builder.Build();
+  await app.Services.UseExamManagementDbMigration();
+  await app.Services.GrandFolderPermissionsAsync();
 
   // Configure the HTTP request pipeline.
   if (app.Environment.IsDevelopment())

@@ -1,14 +1,20 @@
+using App.Configuration.Ege;
+using ExamManagement.Ef.Migration;
+using Infrastructure.Scanning.Sane;
 using Microsoft.Extensions.FileProviders;
+using Scan.Application;
 using System.Text.Json.Serialization;
 
 internal class Program
 {
-    private static void Main(string[] args)
+    private static async Task Main(string[] args)
     {
         var builder = WebApplication.CreateBuilder(args);
 
         // Add services to the container.
         builder.Services.AddMemoryCache();
+        builder.Services.ConfigureAppEge(builder.Configuration);
+        builder.Services.AddScanningInfrastructure();
 
         builder.Services.AddControllers()
             .AddJsonOptions(o =>
@@ -37,6 +43,9 @@ internal class Program
         });
 
         var app = builder.Build();
+        await app.Services.UseExamManagementDbMigration();
+        await app.Services.GrandFolderPermissionsAsync();
+        app.Services.RegisterRecognitionApi(app.Configuration);
 
         // Configure the HTTP request pipeline.
         if (app.Environment.IsDevelopment())
@@ -48,6 +57,7 @@ internal class Program
         app.UseCors();
 
         app.MapControllers();
+        app.MapScanningInfrastructure();
 
         app.Run();
     }

@@ -1,12 +1,15 @@
+using App.Configuration.Ege;
+using ExamManagement.Ef.Migration;
 using System.Text.Json.Serialization;
 
 internal class Program
 {
-    private static void Main(string[] args)
+    private static async Task Main(string[] args)
     {
         var builder = WebApplication.CreateBuilder(args);
 
         builder.Services.AddMemoryCache();
+        builder.Services.ConfigureAppEge(builder.Configuration);
         builder.Services.AddControllers()
             .AddJsonOptions(o =>
             {
@@ -28,6 +31,8 @@ internal class Program
             }));
 
         var app = builder.Build();
+        await app.Services.UseExamManagementDbMigration();
+        await app.Services.GrandFolderPermissionsAsync();
 
         if (app.Environment.IsDevelopment())
         {

@@ -93,7 +93,7 @@ int printFromMemory(const void *p, int length, const char *printerName, const ch
     if (job > 0
         && cupsStartDocument(CUPS_HTTP_DEFAULT, printerName, job, fileName, CUPS_FORMAT_AUTO, 1) == HTTP_STATUS_CONTINUE
         && cupsWriteRequestData(CUPS_HTTP_DEFAULT, p, (size_t)length) == HTTP_STATUS_CONTINUE)
-        ok = cupsFinishDocument(CUPS_HTTP_DEFAULT, printerName) == IPP_STATUS_OK;
+        ok = cupsFinishDocument(CUPS_HTTP_DEFAULT, printerName) <= IPP_STATUS_OK_EVENTS_COMPLETE;
     else if (job > 0)
         cupsCancelJob2(CUPS_HTTP_DEFAULT, printerName, job, 0);
 

@@ -79,14 +79,26 @@ public class ExamModulesTests
         var id = await station.CreateModuleAsync(station.WritePackage(1));
         var finish = station.Get<IFinishExamService>();
 
-        await finish.RegisterExamProtocolAsync(id, Shared.Application.Contracts.Enums.EndExamReason.Reserve, ModuleType.Scanning);
+        await finish.RegisterExamProtocolAsync(id, global::Shared.Application.Contracts.Enums.EndExamReason.Reserve, ModuleType.Scanning);
         await finish.RegisterJournalAsync(id);
 
         var protocol = await finish.GetExamProtocolAsync(id, ModuleType.Scanning);
-        Assert.Equal(Shared.Application.Contracts.Enums.EndExamReason.Reserve, protocol.EndExamReason);
+        Assert.Equal(global::Shared.Application.Contracts.Enums.EndExamReason.Reserve, protocol.EndExamReason);
         Assert.Null(await finish.GetExamProtocolAsync(id, ModuleType.Printing));
         Assert.NotNull(await finish.GetExamProtocolAsync(id));
         Assert.NotNull(await finish.GetJournalAsync(id));
         await Assert.ThrowsAsync<InvalidOperationException>(() => finish.RegisterJournalAsync(id + 1));
+    }
+
+    [Fact]
+    public async Task BackupDatabase_ZipsACopyIntoTheBackupFolder()
+    {
+        using var station = new ExamStation();
+        await station.SaveStationAsync();
+
+        await station.Get<IAppService>().BackupDatabaseAsync(ExamStation.Region, ExamStation.Station);
+
+        var zip = Assert.Single(Directory.GetFiles(Path.Combine(station.Dir, "Backup")));
+        Assert.Matches(@"77_1234_GIA11_PPE_backupdb_\d{8}_\d{6}\.zip$", zip);
     }
 }

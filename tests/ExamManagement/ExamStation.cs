@@ -50,14 +50,14 @@ public sealed class ExamStation : IDisposable
     {
         var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
-            ["DbNames:AppDbPath"] = "%appdata%/" + _name + "/db",
+            ["DbNames:AppDbPath"] = "%appdata%/" + _name + "/Database",
             ["DbNames:AppDb"] = "exam.db",
             ["FullPackagePath"] = Dir + "/packages",
             ["ComputerUniqueHash"] = ComputerHash,
         }).Build();
         var services = new ServiceCollection();
         services.AddSingleton<IConfiguration>(config).AddLogging().AddMemoryCache();
-        services.AddSingleton<IDbSettings, Shared.Ef.Ege.Services.DbSettings>()
+        services.AddSingleton<IDbSettings, global::Shared.Ef.Ege.Services.DbSettings>()
             .AddSingleton<IBSerializer, CryptoSerializerEge>()
             .AddSingleton<IZipOptions, ZipOptionsEge>()
             .AddSingleton<IConfigurationService, ConfigurationServiceEge>()

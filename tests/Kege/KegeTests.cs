@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO.Compression;
 using System.Text;
 using System.Text.Json;
+using ExamManagement.Application.Contracts.Enums;
 using ExamManagement.Application.Contracts.Models;
 using ExamManagement.Application.Contracts.Services;
 using Kege.Application;
@@ -31,6 +32,7 @@ using Print.Application.Ege;
 using Reports.Domain;
 using Shared.Application.Contracts.Enums;
 using Tests.ExamManagement;
+using Tests.Print;
 using KimSoftware = Kim.ProtocolEntities.Items.RegisteredSoftware;
 
 namespace Tests.Kege;
@@ -38,8 +40,9 @@ namespace Tests.Kege;
 /// <summary>
 /// KegeApi's jobs on an exam module of the computer-based exam (subject 25), with the Kege areas
 /// registered as App.Configuration.Ege joins them. The tests share the user's working folder, so they
-/// run one after another (one class).
+/// run one after another (one class), and print on the CUPS queue of the print tests.
 /// </summary>
+[Collection("cups")]
 public class KegeTests
 {
     private const int Subject = 25;
@@ -323,24 +326,27 @@ public class KegeTests
 
         var reports = station.Get<IReportService>();
         var path = Path.Combine(station.Dir, "reports");
-        var folder = Path.Combine(path, "PPE_Export_EGE", $"77_1234_{ExamStation.ExamDate:yyyyMMdd}");
+        string Pdf(string name) => PdfText(File.ReadAllBytes(Directory.GetFiles(path, name, SearchOption.AllDirectories).Single()));
         await reports.SaveTechReadyActAsync(id, path);
         await reports.SaveProtocol0103Async(id, path);
-        var protocol = PdfText(await File.ReadAllBytesAsync(Path.Combine(folder, $"PROTOCOL_KEGE_77_1234_{ExamStation.ExamDate:yyyyMMdd}_25-ИНФ_0101_001.pdf")));
+        var protocol = Pdf($"PROTOCOL_KEGE_77_1234_{ExamStation.ExamDate:yyyyMMdd}_25-ИНФ_0101_001.pdf");
         Assert.Contains("Протокол технической готовности", protocol);
         Assert.Contains("100%", protocol);
         Assert.Contains("Python", protocol);
-        var end = Path.Combine(folder, $"PROTOCOL_KEGE_END_77_1234_{ExamStation.ExamDate:yyyyMMdd}_25-ИНФ_0101_001.pdf");
+        var end = $"PROTOCOL_KEGE_END_77_1234_{ExamStation.ExamDate:yyyyMMdd}_25-ИНФ_0101_001.pdf";
         await reports.SaveEndExamProtocolAsync(id, EndExamReason.Technical, path);
-        Assert.Contains("не использовалась", PdfText(await File.ReadAllBytesAsync(end)));
+        Assert.Contains("не использовалась", Pdf(end));
         var (info, _) = await AnsweredAsync(station, id);
         await reports.SaveEndExamProtocolAsync(id, EndExamReason.Standard, path);
-        Assert.Contains((await station.Get<IKegeKimService>().GetAnswersHash(info.KegeKimId)).HashValue, PdfText(await File.ReadAllBytesAsync(end)));
+        Assert.Contains((await station.Get<IKegeKimService>().GetAnswersHash(info.KegeKimId)).HashValue, Pdf(end));
         await reports.SaveJournalAsync(id, path, 1);
+        var journal = await station.Get<IBSerializer>().DeserializeAsync<ProtocolKegeReport>(
+            File.ReadAllBytes(Directory.GetFiles(path, "*_PROTOCOLKEGEREPORT_*.dat", SearchOption.AllDirectories).Single()));
+        Assert.Equal((Kim1, 1, Kim.Common.Infrastructure.Enums.EndExamReason.Break), (journal.KimNumber, journal.TaskCount, journal.Reason));
+        Assert.Single(Directory.GetFiles(path, "*_ACTKEGEREPORT_*.dat", SearchOption.AllDirectories));
         Assert.Equal("Принтер не настроен", (await Fails<InvalidOperationException>(() => reports.PrintProtocol0103Async(id))).Message);
-
-        var files = Directory.GetFiles(path, "*", SearchOption.AllDirectories).Select(Path.GetFileName).ToList();
-        Assert.Equal(4, files.Count);
+        await station.Get<IEquipmentService>().SaveEquipmentAsync(new Equipment { EquipmentType = EquipmentType.Printer, Name = PrintStation.Printer, SysName = "", ChangeDate = DateTime.Now });
+        Assert.Contains("%PDF", Encoding.ASCII.GetString(await PrintStation.PrintedAsync(() => reports.PrintProtocol0103Async(id))));
     }
 
     [Fact]

@@ -1,15 +1,17 @@
+using Audio.Application.Ege;
+using ExamManagement.Application.Contracts.Services;
 using Kim.Common.Infrastructure.Enums;
 using Kim.Creator;
 using Kim.Creator.ReadWriteCryptoKim;
 using Kim.Crypto.Infrastructure;
 using Kim.Entities.Entity;
 using Kim.Entities.Packages;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.DependencyInjection.Extensions;
 using Print.Application.Contracts.Enums;
 using Print.Application.Contracts.Models;
 using Print.Application.Contracts.Services;
+using Print.Application.Contracts.Services.Preparation;
 using Print.Domain.Shared.Services;
+using Reports.Domain;
 using Tests.ExamManagement;
 
 namespace Tests.Print;
@@ -22,11 +24,11 @@ namespace Tests.Print;
 public sealed class KimPrintTests : IDisposable
 {
     private const string KimNumber = "0000001";
-    private readonly PrintStation _station = new(s =>
+    // the reports and the audio area (which also registers the readers of decrypted KIMs), as App.Configuration.Ege joins them
+    private readonly PrintStation _station = new((s, c) =>
     {
-        // the readers of decrypted KIMs, as the audio, voice and kege areas register them
-        s.TryAddSingleton<IKimCreator, KimCreator>();
-        s.TryAddSingleton<ICryptoKimCreator, CryptoKimCreator>();
+        s.ConfigureReports();
+        s.ConfigureAudioEge(c);
     });
 
     public void Dispose() => _station.Dispose();
@@ -91,6 +93,19 @@ public sealed class KimPrintTests : IDisposable
     }
 
     [Fact]
+    public async Task Protocol23_IsSavedForTheModule()
+    {
+        var moduleId = await _station.Exam.ActivatedModuleAsync(1);
+        await _station.SavePrinterAsync();
+        var dir = Path.Combine(_station.Exam.Dir, "export");
+
+        await _station.Get<IReportService>().SaveProtocol23Async(moduleId, dir);
+
+        var file = Assert.Single(Directory.GetFiles(dir, "PROTOCOL_23_*.pdf", SearchOption.AllDirectories));
+        Assert.StartsWith("%PDF", await File.ReadAllTextAsync(file));
+    }
+
+    [Fact]
     public async Task DemoKim_IsBuiltFromTheSubjectsDemoMaterial_AndPrintedAsTheTestPrint()
     {
         var moduleId = await _station.Exam.ActivatedModuleAsync(1);
@@ -108,17 +123,21 @@ public sealed class KimPrintTests : IDisposable
 
         info.Success = true;
         await demo.SavePrintResultAsync(info);
-        var tests = _station.Get<ITestPrintInfoService>();
-        Assert.True((await tests.GetAsync(moduleId)).Success);
+        await _station.Get<IChecklistService>().CreateCheckListAsync(moduleId);
+        var checker = _station.Get<ITestPrintChecker>();
+        Assert.True(await checker.CompletedAsync(moduleId));
         await demo.ResetTestPrintAsync(moduleId);
-        Assert.False((await tests.GetAsync(moduleId)).Success);
+        Assert.False(await checker.CompletedAsync(moduleId));
     }
 
     [Fact]
-    public async Task TestPage_IsPrinted_AndThePrinterSaved()
+    public async Task Printers_AreListed_AndTheTestPagePrinted()
     {
+        var printing = _station.Get<IPrintingService>();
+        Assert.True(Assert.Single(printing.GetPrinters(), p => p.Name == PrintStation.Printer).AcceptingJobs);
+        Assert.StartsWith("Не удалось выполнить печать на принтере missing",
+            Assert.Throws<InvalidOperationException>(() => printing.Print(new PrinterDto { Name = "missing" }, new PrintingOptionsDto(), "x", [1])).Message);
         var page = _station.Get<ITestPagePrintService>();
-        await _station.Exam.SaveStationAsync();
 
         Assert.NotEmpty(await PrintStation.PrintedAsync(() => page.PrintTestPageAsync(new PrinterDto { Name = PrintStation.Printer })));
         await page.SavePrinterAsync(new PrinterDto { Name = PrintStation.Printer });

@@ -31,13 +31,12 @@ public sealed class PrintStation : IDisposable
     private readonly string _dir = Directory.CreateTempSubdirectory("print-").FullName;
 
     /// <param name="configure">more registrations of the test</param>
-    public PrintStation(Action<IServiceCollection> configure = null)
+    public PrintStation(Action<IServiceCollection, IConfiguration> configure = null)
     {
-        var dir = _dir;
-        File.WriteAllText(Path.Combine(dir, "cupsd.conf"), "PreserveJobFiles No\nPreserveJobHistory No\n");
+        File.WriteAllText(Path.Combine(_dir, "cupsd.conf"), "PreserveJobFiles No\nPreserveJobHistory No\n");
         _umi = new WebApplicationFactory<MachineId::Program>().WithWebHostBuilder(b => b
-            .UseSetting("ApplicationOptions:HiddenFolder", Path.Combine(dir, "hidden"))
-            .UseSetting("CupsConfigFile", Path.Combine(dir, "cupsd.conf"))
+            .UseSetting("ApplicationOptions:HiddenFolder", Path.Combine(_dir, "hidden"))
+            .UseSetting("CupsConfigFile", Path.Combine(_dir, "cupsd.conf"))
             .UseSetting("Urls", "http://127.0.0.1:0"));
         _umi.UseKestrel(0);
         _umi.StartServer();
@@ -53,7 +52,7 @@ public sealed class PrintStation : IDisposable
             s.ConfigurePrintDboApp();
             s.ConfigurePrintDboDomain();
             s.ConfigurePrintDboEf(c);
-            configure?.Invoke(s);
+            configure?.Invoke(s, c);
             s.Configure<ApplicationOptions>(o =>
             {
                 o.Dbo2RegistryFileName = ".syscache2";

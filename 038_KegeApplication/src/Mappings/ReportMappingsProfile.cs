@@ -49,6 +49,10 @@ namespace Kege.Application.Mappings
 
             CreateMap<PassportItem, Passport>();
 
+            // by name, as the report entities' enum shares the names Success and Break
+            CreateMap<Shared.Application.Contracts.Enums.EndExamReason, Kim.Common.Infrastructure.Enums.EndExamReason>()
+                .ConvertUsing((s, _) => Enum.TryParse<Kim.Common.Infrastructure.Enums.EndExamReason>(s.ToString(), out var r) ? r : Kim.Common.Infrastructure.Enums.EndExamReason.NoReason);
+
             CreateMap<Kege.Application.Contracts.Models.KegeTechKim, Passport>()
                 ;
         }

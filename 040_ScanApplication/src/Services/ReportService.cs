@@ -30,6 +30,7 @@ using System.Text;
 using EndExamReason = Shared.Application.Contracts.Enums.EndExamReason;
 using IReportService = Scan.Application.Contracts.Services.IReportService;
 using IScanService = Scan.Application.Contracts.Services.IScanService;
+using ExamInfo = Scan.Domain.Shared.Models.Reports.ExamInfo;
 using EquipmentType = ExamManagement.Application.Contracts.Enums.EquipmentType;
 using IPrintingService = Print.Application.Contracts.Services.IPrintingService;
 using ModuleType = ExamManagement.Domain.Shared.Enums.ModuleType;

@@ -268,7 +268,7 @@ public class StatisticService : IStatisticService, IScanStatsService
 
     private List<ScanStatisticStatItem> CreateStatItems(int scanAuditoriumExamId)
     {
-        var stats = Enum.GetValues<ScanStats>()
+        var stats = Enum.GetValues<ScanStats>().Distinct()
             .Select(s =>
                 new ScanStatisticStatItem
                 {

@@ -33,7 +33,6 @@ using Scheduler.Core.Enums;
 using Shared.Application.Contracts.Services;
 using Shared.Domain.Contracts;
 using Shared.Domain.Contracts.Pdf;
-using Shared.Domain.Contracts.Pdf.Models;
 using SymmetricKeys.Application.Contracts.Models;
 using SymmetricKeys.Application.Contracts.Services;
 using Auditorium = ExamManagement.Application.Contracts.Models.Auditorium;
@@ -41,6 +40,7 @@ using ScanAuditoriumInfo = Kim.ProtocolEntities.Items.ScanAuditoriumInfo;
 using IReportService = PrintAndScan.Application.Contracts.Services.IReportService;
 using IScanService = Scan.Application.Contracts.Services.IScanService;
 using ScanSessionInfo = Kim.ProtocolEntities.Items.ScanSessionInfo;
+using StatItem = Scan.Domain.Shared.Models.ScanStatistic.StatItem;
 
 namespace PrintAndScan.Application.Services
 {

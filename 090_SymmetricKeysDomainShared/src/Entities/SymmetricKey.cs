@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using FileStorage.Domain.Entities;
 
 namespace SymmetricKeys.Domain.Shared.Entities;
 
@@ -17,7 +16,7 @@ public class SymmetricKey
     public DateTime LoadDate { get; set; }
 
     [ForeignKey(nameof(FileId))]
-    public Files Files { get; set; }
+    public FileStorage.Domain.Entities.Files Files { get; set; }
     public ICollection<KeyExchange> KeyExchanges { get; set; } = new List<KeyExchange>();
     public ICollection<KeyAuditorium> KeyAuditoriums { get; set; } = new List<KeyAuditorium>();
 }

@@ -1,4 +1,3 @@
-using FileStorage.Domain.Entities;
 using Microsoft.EntityFrameworkCore;
 
 namespace FileStorage.Ef.Extensions;
@@ -8,5 +7,5 @@ namespace FileStorage.Ef.Extensions;
 /// </summary>
 public interface IFileStorageContext
 {
-    DbSet<Files> Files { get; set; }
+    DbSet<FileStorage.Domain.Entities.Files> Files { get; set; }
 }

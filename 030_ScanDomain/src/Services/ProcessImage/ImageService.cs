@@ -32,7 +32,7 @@ internal class ImageService : IImageService
 
     public string GetContentType(string imageFormat)
     {
-        return MimeTypeMap.GetMimeType(imageFormat);
+        return MimeTypeMap.GetMimeType(Path.GetExtension(imageFormat));
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using Audio.Application.Contracts.Models;
 using ExamManagement.Application.Contracts.Models;
 using Kim.Common.Infrastructure.Enums;
 using Kim.ProtocolEntities;
@@ -22,7 +23,7 @@ public interface IPrintProtocolFactory
 /// <summary>
 /// The exam, station and auditorium fill the fields every act and protocol has; the other values go
 /// to the member of the same name (Reason, Printed, KeyUploadDate, Equipments, CertificateInfo,
-/// FullPackage..., TestScanningInfo, NoScanReason, ScanSessions, Auditoriums) when T has one.
+/// FullPackage..., TestScanningInfo, PlaybackInfo, NoScanReason, ScanSessions, Auditoriums) when T has one.
 /// </summary>
 public interface IPrintProtocolBuilder<T> where T : ReportBase
 {
@@ -38,6 +39,7 @@ public interface IPrintProtocolBuilder<T> where T : ReportBase
     IPrintProtocolBuilder<T> Set(CertificateInfo certificateInfo);
     IPrintProtocolBuilder<T> Set(InternetPackage internetPackage);
     IPrintProtocolBuilder<T> Set(TestScanningInfo testScan);
+    IPrintProtocolBuilder<T> Set(PlaybackInfo playbackInfo);
     IPrintProtocolBuilder<T> SetNoScanReason(int reason);
     IPrintProtocolBuilder<T> SetScanSessions(List<ScanSessionInfo> scanSessions);
     IPrintProtocolBuilder<T> SetScanAuditoriums(ScanAuditoriumInfo[] auditoriums);

@@ -1,3 +1,4 @@
+using Audio.Application.Contracts.Models;
 using ExamManagement.Application.Contracts.Models;
 using Kim.Common.Infrastructure.Enums;
 using Kim.ProtocolEntities;
@@ -110,6 +111,8 @@ public class PrintProtocolBuilder<T> : IPrintProtocolBuilder<T> where T : Report
     }
 
     public IPrintProtocolBuilder<T> Set(TestScanningInfo testScan) => Assign("TestScanningInfo", testScan);
+
+    public IPrintProtocolBuilder<T> Set(PlaybackInfo playbackInfo) => Assign("PlaybackInfo", playbackInfo);
 
     public IPrintProtocolBuilder<T> SetNoScanReason(int reason) => Assign("NoScanReason", reason);
 
