@@ -42,19 +42,32 @@ public sealed class ExamStation : IDisposable
     public static readonly DateTime ExamDate = DateTime.Today;
     private readonly string _name = "exam-tests-" + Guid.NewGuid().ToString("N");
     public string Dir => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), _name);
-    public readonly ServiceProvider Root;
+    public readonly IServiceProvider Root;
     private readonly IServiceScope _scope;
+    private readonly bool _own = true;
+
+    /// <summary>Over a started program's own services, whose settings use <see cref="Settings"/> of this name.</summary>
+    public ExamStation(IServiceProvider program, string name)
+    {
+        _name = name;
+        _own = false;
+        Root = program;
+        _scope = Root.CreateScope();
+    }
+
+    /// <summary>The settings of a station folder: its database, packages and computer hash.</summary>
+    public static Dictionary<string, string> Settings(string name) => new()
+    {
+        ["DbNames:AppDbPath"] = "%appdata%/" + name + "/Database",
+        ["DbNames:AppDb"] = "exam.db",
+        ["FullPackagePath"] = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), name, "packages"),
+        ["ComputerUniqueHash"] = ComputerHash,
+    };
 
     /// <param name="configure">the registrations of the area under test (e.g. ConfigureAudioEge)</param>
     public ExamStation(Action<IServiceCollection, IConfiguration> configure = null)
     {
-        var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
-        {
-            ["DbNames:AppDbPath"] = "%appdata%/" + _name + "/Database",
-            ["DbNames:AppDb"] = "exam.db",
-            ["FullPackagePath"] = Dir + "/packages",
-            ["ComputerUniqueHash"] = ComputerHash,
-        }).Build();
+        var config = new ConfigurationBuilder().AddInMemoryCollection(Settings(_name)).Build();
         var services = new ServiceCollection();
         services.AddSingleton<IConfiguration>(config).AddLogging().AddMemoryCache();
         services.AddSingleton<IDbSettings, global::Shared.Ef.Ege.Services.DbSettings>()
@@ -84,7 +97,7 @@ public sealed class ExamStation : IDisposable
     public void Dispose()
     {
         _scope.Dispose();
-        Root.Dispose();
+        if (_own) ((IDisposable)Root).Dispose();
         SqliteConnection.ClearAllPools();
         Directory.Delete(Dir, true);
     }

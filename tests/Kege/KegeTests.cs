@@ -1,4 +1,3 @@
-extern alias MachineId;
 using System.Diagnostics;
 using System.IO.Compression;
 using System.Text;
@@ -284,10 +283,7 @@ public class KegeTests
     [Fact]
     public async Task Reports_ActsAndJournal_WithRegisteredSoftwareTechKimAndWorkingDirectory()
     {
-        using var umi = new WebApplicationFactory<MachineId::Program>();
-        umi.UseKestrel(0);
-        umi.StartServer();
-        using var station = Station(umi.CreateClient().BaseAddress!.ToString());
+        using var station = Station(global::Tests.Programs.Hosts.MachineIdService);
         var id = await LoadedAsync(station);
         var software = station.Get<IKegeSoftware>();
         Assert.Contains("LibreOffice Writer", software.GetSoftwareSettings().SoftwareOptions[SoftwareTypes.TextEditor].Select(s => s.Name));

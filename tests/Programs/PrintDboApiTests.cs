@@ -1,5 +1,4 @@
 extern alias PrintDboApi;
-using Microsoft.AspNetCore.Mvc.Testing;
 
 namespace Tests.Programs;
 
@@ -8,12 +7,13 @@ public class PrintDboApiTests
     [Fact]
     public async Task PrintDboApi_StartsAndDescribesItsRoutes()
     {
-        await using var factory = new WebApplicationFactory<PrintDboApi::Program>();
-        var client = factory.CreateClient();
+        using var host = new ProgramHost<PrintDboApi::Program>();
 
-        var json = await client.GetStringAsync("/swagger/v1/swagger.json");
-
+        var json = await host.Client.GetStringAsync("/swagger/v1/swagger.json");
         Assert.Contains("/api/PrintDboKey/get", json);
-        Assert.Contains("/api/PrintDbo", json);
+
+        await host.Exam.SaveStationAsync();
+        var key = await host.Client.GetAsync("/api/PrintDboKey/get");
+        Assert.True(key.IsSuccessStatusCode, await key.Content.ReadAsStringAsync());
     }
 }

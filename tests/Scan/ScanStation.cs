@@ -1,5 +1,3 @@
-extern alias MachineId;
-extern alias RecognitionServer;
 using BarCodesUtils;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -17,6 +15,7 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Metadata;
 using SixLabors.ImageSharp.PixelFormats;
 using Tests.ExamManagement;
+using Tests.Programs;
 using ZXing;
 
 namespace Tests.Scan;
@@ -33,22 +32,6 @@ public sealed class ScanStation : IDisposable
     public const int Room = ExamStation.Auditorium;
     public readonly ExamStation Exam;
     public int ModuleId, RoomId;
-    private static readonly Lazy<string> Recognition = new(() =>
-    {
-        var server = new WebApplicationFactory<RecognitionServer::Program>();
-        server.UseKestrel(0);
-        server.StartServer();
-        return server.CreateClient().BaseAddress!.ToString();
-    });
-
-    private static readonly Lazy<string> MachineIdService = new(() =>
-    {
-        var server = new WebApplicationFactory<MachineId::Program>().WithWebHostBuilder(b => b
-            .UseSetting("ApplicationOptions:HiddenFolder", Directory.CreateTempSubdirectory("scan-umi-").FullName));
-        server.UseKestrel(0);
-        server.StartServer();
-        return server.CreateClient().BaseAddress!.ToString();
-    });
 
     public ScanStation(Action<IServiceCollection> configure = null)
     {
@@ -56,7 +39,7 @@ public sealed class ScanStation : IDisposable
         Exam = new ExamStation((s, c) =>
         {
             config = new ConfigurationBuilder().AddConfiguration(c).AddInMemoryCollection(new Dictionary<string, string>
-                { ["RecognitionApiBaseUrl"] = Recognition.Value, ["UmiWebApiBaseUrl"] = MachineIdService.Value }).Build();
+                { ["RecognitionApiBaseUrl"] = Hosts.RecognitionServer, ["UmiWebApiBaseUrl"] = Hosts.MachineIdService }).Build();
             s.AddSingleton(config);
             s.ConfigureReports();
             s.ConfigurePrintEge();

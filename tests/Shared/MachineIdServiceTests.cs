@@ -32,8 +32,9 @@ public class MachineIdServiceTests : IDisposable
         File.WriteAllText(Path.Combine(_dir, "cupsd.conf"), "LogLevel warn\nPreserveJobFiles No\n");
         _umi = new WebApplicationFactory<MachineId::Program>().WithWebHostBuilder(b => b
             .UseSetting("ApplicationOptions:HiddenFolder", Path.Combine(_dir, "hidden"))
-            .UseSetting("CupsConfigFile", Path.Combine(_dir, "cupsd.conf")));
-        _umi.UseKestrel(0);
+            .UseSetting("CupsConfigFile", Path.Combine(_dir, "cupsd.conf"))
+            .UseSetting("Urls", "http://127.0.0.1:0"));
+        _umi.UseKestrel();
         _umi.StartServer();
         _url = _umi.CreateClient().BaseAddress!.ToString();
 

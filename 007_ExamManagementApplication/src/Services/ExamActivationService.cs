@@ -102,7 +102,7 @@ internal class ExamActivationService : IExamActivationService
     {
         var add = _configurationService.ExamType switch
         {
-            ExamType.Ege => 11,
+            ExamType.Ege or ExamType.GIA11 => 11,
             ExamType.Oge => 9,
             _ => 0
         };

@@ -78,7 +78,7 @@ public class BlankQrInfo
 
             // The 21 hex characters become a decimal left-padded to 25 digits: 14 for station info
             // and 11 for the print date. Non-hex characters throw and end in null.
-            var dataString = $"{BigInteger.Parse(decodedMatch.Groups["data"].Value, NumberStyles.AllowHexSpecifier):D25}";
+            var dataString = $"{BigInteger.Parse("0" + decodedMatch.Groups["data"].Value, NumberStyles.AllowHexSpecifier):D25}";
 
             var stationGuid = decodedMatch.Groups["suid"].Value;
             var subjectCode = int.Parse(decodedMatch.Groups["subjectCode"].Value);
