@@ -2,6 +2,9 @@ extern alias MachineId;
 using ExamManagement.Application.Contracts.Enums;
 using ExamManagement.Application.Contracts.Models;
 using ExamManagement.Application.Contracts.Services;
+using Kim.Common.Infrastructure.Dbo2;
+using Kim.Common.Infrastructure.Enums.Common;
+using Kim.Serializer.Serializer;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
@@ -64,10 +67,28 @@ public sealed class PrintStation : IDisposable
 
     public T Get<T>() => Exam.Get<T>();
 
-    public Task SavePrinterAsync() => Get<IEquipmentService>().SaveEquipmentAsync(new Equipment
+    public Task SavePrinterAsync() => SavePrinterAsync(Exam);
+
+    public static Task SavePrinterAsync(ExamStation exam) => exam.Get<IEquipmentService>().SaveEquipmentAsync(new Equipment
     {
         EquipmentType = EquipmentType.Printer, Name = Printer, SysName = "", ChangeDate = DateTime.Now
     });
+
+    public static string Ean(string twelve) =>
+        twelve + (10 - twelve.Select((c, i) => (c - '0') * (i % 2 == 0 ? 1 : 3)).Sum() % 10) % 10;
+
+    /// <summary>A DBO2 key file for the station: three standard and two China blank numbers of the 11-digit series.</summary>
+    public static async Task<string> WriteDbo2KeyAsync(ExamStation exam, string series = "25000000000", int region = ExamStation.Region,
+        int station = ExamStation.Station, string hash = ExamStation.ComputerHash)
+    {
+        var key = new Dbo2KeyDto { RegionCode = region, StationCode = station, ComputerUniqueHash = hash, IsStandartWaveType = true };
+        for (var i = 1; i <= 5; i++)
+            key.Dbo2NumbersDto.Add(new Dbo2NumbersDto { BlankKind = i <= 3 ? BlankKind.Default : BlankKind.China, Number = Ean($"{series}{i}") });
+        var file = Path.Combine(exam.Dir, $"key_{region}_{station}_{hash}.dbo2");
+        await using var fs = File.Create(file);
+        await exam.Get<IBSerializer>().SerializeAsync(key, fs);
+        return file;
+    }
 
     /// <summary>Runs the print and waits (up to 30 s) for CUPS to write the job into the queue's file.</summary>
     public static async Task<byte[]> PrintedAsync(Func<Task> print)

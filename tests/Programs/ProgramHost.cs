@@ -33,7 +33,7 @@ public static class Hosts
 
 /// <summary>
 /// A program started from its own Program in Development, with a new station folder (database,
-/// packages) and the machine-id service; <see cref="Exam"/> prepares exam material through the
+/// packages) and the machine-id service (on a real port with a Urls setting); <see cref="Exam"/> prepares exam material through the
 /// program's own services.
 /// </summary>
 public sealed class ProgramHost<TProgram> : IDisposable where TProgram : class
@@ -51,6 +51,7 @@ public sealed class ProgramHost<TProgram> : IDisposable where TProgram : class
         Factory = new WebApplicationFactory<TProgram>().WithWebHostBuilder(b => b
             .UseEnvironment("Development")
             .ConfigureAppConfiguration((_, c) => c.AddInMemoryCollection(all)));
+        if (all.ContainsKey("Urls")) Factory.UseKestrel();
         Client = Factory.CreateClient();
         Exam = new ExamStation(Factory.Services, name);
     }

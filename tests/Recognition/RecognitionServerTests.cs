@@ -57,7 +57,7 @@ public class RecognitionServerTests : IClassFixture<WebApplicationFactory<Recogn
         var png = await client.BinarizeAsync(Input(FormImages.Make(marks: false, digit: "7", gray: 128), string.Empty));
 
         using var image = Cv2.ImDecode(png, ImreadModes.Grayscale);
-        Assert.Equal(new Size(1000, 1400), image.Size());
+        Assert.Equal(new Size(3508, 2480), image.Size());
         Assert.Equal(0, Cv2.CountNonZero(image.InRange(Scalar.All(1), Scalar.All(254))));
         Assert.InRange(Cv2.CountNonZero(image), 1, (int)image.Total() - 1);
     }
@@ -94,17 +94,23 @@ public class RecognitionServerTests : IClassFixture<WebApplicationFactory<Recogn
 internal static class FormImages
 {
     /// <summary>
-    /// A scan of the EgeBlank1 form, shifted by (8, 6): four 50x50 corner marks, a digit in the
-    /// first cell of Answer1 and a filled Agreement box. Bottom moves the lower marks.
+    /// A 300 dpi landscape A4 scan of the EgeBlank1 form, shifted by (8, 6): four 50x50 corner marks, a digit
+    /// in the first cell of Answer1 and a filled Agreement box. Bottom moves the lower marks.
     /// </summary>
-    public static byte[] Make(bool marks, string digit, int gray = 255, int bottom = 1300)
+    public static byte[] Make(bool marks, string digit, int gray = 255, int bottom = 2380)
     {
-        using var image = new Mat(1400, 1000, MatType.CV_8UC1, Scalar.All(gray));
+        using var image = new Mat(2480, 3508, MatType.CV_8UC1, Scalar.All(gray));
+        return Fill(image, marks, digit, bottom).ImEncode(".png");
+    }
+
+    /// <summary>Draws the form's marks, the digit and the filled box on a page.</summary>
+    public static Mat Fill(Mat image, bool marks, string digit, int bottom = 2380)
+    {
         if (marks)
-            foreach (var (x, y) in new[] { (100, 100), (900, 100), (100, bottom), (900, bottom) })
+            foreach (var (x, y) in new[] { (100, 100), (3408, 100), (100, bottom), (3408, bottom) })
                 Cv2.Rectangle(image, new Rect(x - 25 + 8, y - 25 + 6, 50, 50), Scalar.All(0), -1);
         Cv2.PutText(image, digit, new Point(214 + 8, 362 + 6), HersheyFonts.HersheySimplex, 2, Scalar.All(0), 4);
         Cv2.Rectangle(image, new Rect(200 + 8, 500 + 6, 30, 30), Scalar.All(0), -1);
-        return image.ImEncode(".png");
+        return image;
     }
 }

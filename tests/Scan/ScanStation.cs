@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using Print.Application.Ege;
 using Print.Ef;
 using Reports.Domain;
@@ -33,7 +32,7 @@ public sealed class ScanStation : IDisposable
     public readonly ExamStation Exam;
     public int ModuleId, RoomId;
 
-    public ScanStation(Action<IServiceCollection> configure = null)
+    public ScanStation()
     {
         IConfiguration config = null;
         Exam = new ExamStation((s, c) =>
@@ -45,7 +44,6 @@ public sealed class ScanStation : IDisposable
             s.ConfigurePrintEge();
             s.ConfigurePrintEf(c);
             s.ConfigureScanEge(c);
-            configure?.Invoke(s);
         });
         Exam.Root.RegisterRecognitionApi(config);
         Exam.SaveStationAsync().GetAwaiter().GetResult();
@@ -58,13 +56,6 @@ public sealed class ScanStation : IDisposable
 
     public Task<int> SessionAsync(int roomId = 0) => Get<IScanProcessService>()
         .CreateScanSessionAsync(new Scanner { Name = "test:0", Vendor = "Noname", Model = "frontend-tester" }, roomId == 0 ? RoomId : roomId);
-
-    /// <summary>Starts the program's hosted services (the queues), as the host does.</summary>
-    public async Task StartHostedAsync()
-    {
-        foreach (var service in Exam.Root.GetServices<IHostedService>())
-            await service.StartAsync(default);
-    }
 
     /// <summary>
     /// A scanned answer blank: 300 dpi A4, its EAN-13 in the bottom right corner and, unless

@@ -213,11 +213,9 @@ namespace RecognitionModule.Features.Alignment
                     }
 
                     // Сравнение дескрипторов
-                    var indexParams = new IndexParams();
-                    indexParams.SetAlgorithm(1); // 1: FLANN_INDEX_KDTREE
-                    indexParams.SetInt("trees", 5); // 5 или 10 — оптимально для SIFT                    
-                    var searchParams = new SearchParams(32, 0, true);
-                    searchParams.SetInt("checks", 50); // 50 или 100 — баланс точности и скорости
+                    // The setters of OpenCvSharp 4.13's IndexParams crash natively; the constructors set the same values.
+                    var indexParams = new KDTreeIndexParams(5); // 5 или 10 — оптимально для SIFT
+                    var searchParams = new SearchParams(50, 0, true); // 50 или 100 — баланс точности и скорости
                     var matcher = new FlannBasedMatcher(indexParams, searchParams);
                     // Two nearest neighbours are needed for the ratio test below.
                     DMatch[][] matches = matcher.KnnMatch(descriptors1, descriptors2, 2);
