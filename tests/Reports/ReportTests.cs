@@ -105,7 +105,7 @@ public class ReportTests
         var file = Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Single();
         Assert.Equal("EGE_PRINTPROTOCOL_05_0123_20250603_02_0007_004.dat", Path.GetFileName(file));
         var journal = await _services.GetRequiredService<IBSerializer>().DeserializeAsync<PrintProtocol>(File.ReadAllBytes(file));
-        Assert.Equal((5, 123, 7, EndExamReason.Success, ExamType.Ege), (journal.RegionCode, journal.StationCode, journal.AuditoryCode, journal.Reason, journal.ExamType));
+        Assert.Equal((5, 123, 7, EndExamReason.Success, ExamType.Ege, 2), (journal.RegionCode, journal.StationCode, journal.AuditoryCode, journal.Reason, journal.ExamType, journal.NoScanReason));
         Assert.Equal(("0000001", 12), (journal.Printed.Single().Name, journal.Printed.Single().PagesCount));
         Assert.Equal(("machine-hash", "machine-value"), (journal.ComputerUniqueHash, journal.ComputerUniqueValue));
         Directory.Delete(folder, true);

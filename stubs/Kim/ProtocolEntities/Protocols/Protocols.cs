@@ -1,5 +1,6 @@
 // Replaces part of the outside Kim library: the exam protocols (journals) of the stations.
 using Kim.Common.Infrastructure.Enums;
+using Kim.ProtocolEntities.Acts;
 using Kim.ProtocolEntities.Items;
 
 namespace Kim.ProtocolEntities.Protocols;
@@ -39,4 +40,9 @@ public class PrintProtocol : ReportBase
 {
     public EndExamReason Reason { get; set; }
     public StationPrintEndPrintedKims[] Printed { get; set; }
+    public DateTime KeyUploadDate { get; set; }
+    public CertificateInfo CertificateInfo { get; set; }
+    public int NoScanReason { get; set; }
+    public List<ScanSessionInfo> ScanSessions { get; set; }
+    public ScanAuditoriumInfo[] Auditoriums { get; set; }
 }
