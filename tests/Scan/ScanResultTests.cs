@@ -80,7 +80,7 @@ public class ScanResultTests
         await tests.SaveScansAsync(station.ModuleId, testRoom, drive);
 
         Assert.True(info.Completed);
-        Assert.Equal("test:0", info.ScannerName);
+        Assert.Equal("pnm:0", info.ScannerName);
         Assert.True((await tests.GetTestScanningInfoAsync(station.ModuleId)).Completed);
         Assert.True(await station.Get<ITestScanChecker>().CompletedAsync(station.ModuleId));
         Assert.Equal([".bnk", ".zip"], Directory.GetFiles(drive).Select(Path.GetExtension).Order());

@@ -55,7 +55,7 @@ public sealed class ScanStation : IDisposable
     public T Get<T>() => Exam.Get<T>();
 
     public Task<int> SessionAsync(int roomId = 0) => Get<IScanProcessService>()
-        .CreateScanSessionAsync(new Scanner { Name = "test:0", Vendor = "Noname", Model = "frontend-tester" }, roomId == 0 ? RoomId : roomId);
+        .CreateScanSessionAsync(new Scanner { Name = "pnm:0", Vendor = "Noname", Model = "PNM file reader" }, roomId == 0 ? RoomId : roomId);
 
     /// <summary>
     /// A scanned answer blank: 300 dpi A4, its EAN-13 in the bottom right corner and, unless

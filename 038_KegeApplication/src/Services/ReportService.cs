@@ -180,7 +180,7 @@ namespace Kege.Application.Services
             {
                 Number = $"{examInfo.RegionCode:00}_{examInfo.StationCode:0000}_{examInfo.ExamDate:yyyyMMdd}_{examInfo.SubjectCode:00}-{examInfo.SubjectName[..3].ToUpper()}_{examInfo.ComputerNumber:000}{(examInfo.IsReserve ? "_Резерв" : string.Empty)}",
                 Region = examInfo.RegionCode,
-                StationCode = examInfo.SubjectCode,
+                StationCode = examInfo.StationCode,
                 QualityDisplay = techKim.QualityDisplay ?? "",
                 Result = passportInfo.Result ?? "",
                 InvenraryNumber = $"{examInfo.ComputerNumber}",

@@ -35,7 +35,9 @@ public class KegeReportsTests
         var path = Path.Combine(host.Exam.Dir, "reports");
         string Pdf(string name) => PdfText(File.ReadAllBytes(Directory.GetFiles(path, name, SearchOption.AllDirectories).Single()));
         await c.Call("POST", $"{Api}saveTechReadyAct?examModuleId={id}&path={path}");
-        Assert.Single(Directory.GetFiles(path, "*_ACTKEGEREPORT_*.dat", SearchOption.AllDirectories));
+        var act = await host.Exam.Get<IBSerializer>().DeserializeAsync<Kim.ProtocolEntities.Acts.ActKegeReport>(
+            File.ReadAllBytes(Directory.GetFiles(path, "*_ACTKEGEREPORT_*.dat", SearchOption.AllDirectories).Single()));
+        Assert.Equal((77, 1234), (act.Passport.Region, act.Passport.StationCode));
         await c.Call("POST", $"{Api}saveProtoco0103?examModuleId={id}&path={path}");
         var protocol = Pdf($"PROTOCOL_KEGE_77_1234_{ExamStation.ExamDate:yyyyMMdd}_25-ИНФ_0101_001.pdf");
         Assert.Contains("Протокол технической готовности", protocol);
@@ -45,7 +47,7 @@ public class KegeReportsTests
         // the end protocol is K01 while no KIM was started, then K with the answers' hash
         var end = $"PROTOCOL_KEGE_END_77_1234_{ExamStation.ExamDate:yyyyMMdd}_25-ИНФ_0101_001.pdf";
         await c.Call("POST", $"{Api}saveEndExamProtocol?examModuleId={id}&endExamReason=Technical&path={path}");
-        Assert.Contains("не использовалась", Pdf(end));
+        Assert.Contains("не использовалась. Причина: Technical", Pdf(end));
         var (info, _) = await AnsweredAsync(host.Exam, id);
         await c.Call("POST", $"{Api}saveEndExamProtocol?examModuleId={id}&endExamReason=Standard&path={path}");
         Assert.Contains((await host.Exam.Get<IKegeKimService>().GetAnswersHash(info.KegeKimId)).HashValue, Pdf(end));

@@ -32,22 +32,40 @@ public class RecognitionTests
         return (scan.ScanFile.RecognitionJson, (await host.Exam.Get<IScanService>().GetScanFileAsync(scan.Id)).Data);
     }
 
-    [Fact]
-    public async Task MadeForm_IsRecognisedWithItsBlanksTemplate()
+    /// <summary>An answer blank as the station takes it, in landscape with its EAN-13 top right, the digit 7 in Answer1.</summary>
+    internal static Mat AnswerBlank()
     {
-        // the station takes answer blanks in landscape, their EAN-13 top right
         using var blank = Cv2.ImDecode(ScanStation.Blank("2200000000019", qr: false), ImreadModes.Grayscale);
-        using var page = new Mat(2480, 3508, MatType.CV_8UC1, Scalar.All(255));
-        new Mat(blank, new Rect(1600, 3150, 700, 220)).CopyTo(new Mat(page, new Rect(2500, 200, 700, 220)));
+        var page = new Mat(2480, 3508, MatType.CV_8UC1, Scalar.All(255));
+        new Mat(blank, new Rect(1600, 3150, 700, 220)).CopyTo(new Mat(page, new Rect(2700, 200, 700, 220)));
         // off-white paper: a white page with this little ink counts as empty
         Cv2.Min(page, 240, page);
+        return FormImages.Fill(page, marks: true, digit: "7");
+    }
 
-        var (json, _) = await ProcessAsync(FormImages.Fill(page, marks: true, digit: "7"));
-
+    /// <summary>The answers of a recognition JSON: Answer1 and Agreement.</summary>
+    internal static void AssertAnswers(string json)
+    {
         var result = JsonSerializer.Deserialize<RecognitionResult>(json);
         Assert.Equal(("EgeBlank1", true, true), (result.TemplateName, result.Success, result.AlignmentResult));
         Assert.Equal("7", Assert.Single(result.Fields.Single(f => f.Name == "Answer1").Symbols).Value);
         Assert.Equal("1", Assert.Single(result.Fields.Single(f => f.Name == "Agreement").Symbols).Value);
+    }
+
+    /// <summary>The blank fed landscape, or in portrait turned a quarter either way, is turned upright and recognised.</summary>
+    [Theory]
+    [InlineData(null)]
+    [InlineData(RotateFlags.Rotate90Clockwise)]
+    [InlineData(RotateFlags.Rotate90Counterclockwise)]
+    public async Task MadeForm_IsRecognisedWithItsBlanksTemplate(RotateFlags? feed)
+    {
+        using var page = AnswerBlank();
+        if (feed is { } turn)
+            Cv2.Rotate(page, page, turn);
+
+        var (json, _) = await ProcessAsync(page);
+
+        AssertAnswers(json);
     }
 
     [Fact]

@@ -22,7 +22,7 @@ public class ScanProcessTests
         return (host, module, (await rooms.GetAsync(module, ExamStation.Auditorium)).Id);
     }
 
-    internal static readonly Scanner TestScanner = new() { Name = "test:0", Vendor = "Noname", Model = "frontend-tester" };
+    internal static readonly Scanner TestScanner = new() { Name = "pnm:0", Vendor = "Noname", Model = "PNM file reader" };
 
     internal static Task<HttpResponseMessage> SessionAsync(HttpClient c, int room) =>
         c.PostAsJsonAsync($"/api/ScanProcess/createScanSession?scanAuditoriumExamId={room}", TestScanner);
@@ -64,7 +64,7 @@ public class ScanProcessTests
         Assert.True(closed.Success, closed.Error);
         Assert.False(File.Exists(file));
         var session = Assert.Single((await c.GetFromJsonAsync<List<ScanSession>>($"/api/ScanProcess/getScanSessions?scanAuditoriumExamId={room}"))!);
-        Assert.Equal((ExamStation.Auditorium, "test:0", true), (session.AuditoriumCode, session.ScannerName, session.EndDateTime != null));
+        Assert.Equal((ExamStation.Auditorium, "pnm:0", true), (session.AuditoriumCode, session.ScannerName, session.EndDateTime != null));
         Assert.Equal(["2000000000015", null], session.Images.Select(i => i.Ean13));
         // the page gets its blank number by hand and is recognised again with that blank's template
         var scans = host.Exam.Get<DomainScanService>();

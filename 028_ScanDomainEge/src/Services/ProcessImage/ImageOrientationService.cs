@@ -39,9 +39,9 @@ class ImageOrientationService : IImageOrientationService
         switch (Math.Abs(barcode.Location - barcodePosition) % 2)
         {
             case 0:
-                return realBarcodePosition == BarcodeLocation.BotLeft || realBarcodePosition == BarcodeLocation.TopRight ? 90 : 270;
-            case 1:
                 return realBarcodePosition == BarcodeLocation.BotLeft || realBarcodePosition == BarcodeLocation.TopRight ? 270 : 90;
+            case 1:
+                return realBarcodePosition == BarcodeLocation.BotLeft || realBarcodePosition == BarcodeLocation.TopRight ? 90 : 270;
             default:
                 return 0;
         }

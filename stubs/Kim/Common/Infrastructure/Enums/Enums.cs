@@ -5,7 +5,10 @@ public enum EndExamReason
 {
     NoReason = 0,
     Success = 1,
-    Break = 2
+    Break = 2,
+    Reserve = 3,
+    Absence = 4,
+    Technical = 5
 }
 
 public enum TypeFile
