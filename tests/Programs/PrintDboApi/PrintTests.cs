@@ -1,8 +1,11 @@
 extern alias PrintDboApi;
+using System.Diagnostics;
 using System.Net.Http.Json;
 using System.Text;
 using Microsoft.Extensions.Options;
 using PrintDbo.Application.Contracts.Models;
+using Scan.Domain.Shared.Contracts.BarcodeReader;
+using Scan.Domain.Shared.Enums;
 using Shared.Application.Contracts.Models;
 using Shared.Application.Contracts.Services;
 using static Tests.Print.PrintStation;
@@ -64,5 +67,22 @@ public class PrintTests
         Assert.Equal(2, (await c.GetFromJsonAsync<Dbo2Key>("/api/PrintDboKey/get"))!.AvailableCount);
         Assert.Contains(Ean(series + "1"), await host.Exam.Get<IPrintRegisterService>().ReadDbo2NumberList(
             new() { IsStandardWaveType = true, Options = host.Exam.Get<IOptions<ApplicationOptions>>().Value }));
+    }
+
+    [Fact]
+    public async Task Pdf_CodesAreReadBackByTheScanSidesReaders()
+    {
+        using var host = new ProgramHost<PrintDboApi::Program>();
+        await host.Exam.SaveStationAsync();
+        await UploadAsync(host.Client, await WriteDbo2KeyAsync(host.Exam));
+        var pdf = Path.Combine(host.Exam.Dir, "dbo2.pdf");
+        await System.IO.File.WriteAllBytesAsync(pdf, await (await host.Client.PostAsJsonAsync("/api/PrintDbo/get", new PrintRequest { Count = 1 })).Content.ReadAsByteArrayAsync());
+        using (var pdftoppm = Process.Start("pdftoppm", ["-r", "300", "-png", "-singlefile", pdf, pdf])) await pdftoppm!.WaitForExitAsync();
+
+        var codes = await host.Exam.Get<IBarcodeReaderService>().FindBarcodeAsync(await System.IO.File.ReadAllBytesAsync(pdf + ".png"));
+
+        var number = Ean("250000000001");
+        Assert.Contains(codes, b => b.Type == BarcodeType.Ean && b.Value == number);
+        Assert.Contains(codes, b => b.Type == BarcodeType.QrCode && b.Value.Length == 83 && b.Value.StartsWith(number));
     }
 }
