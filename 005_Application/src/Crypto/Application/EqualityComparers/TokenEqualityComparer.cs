@@ -15,6 +15,6 @@ internal class TokenEqualityComparer : IEqualityComparer<Token>
 
     public int GetHashCode(Token obj)
     {
-        return HashCode.Combine(obj.Container);
+        return obj.Container is null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(obj.Container);
     }
 }
