@@ -148,6 +148,10 @@ internal class CryptoService : ICryptoService
         if (!_memoryCache.TryGetValue(container, out ICspProvider c))
         {
             c = _cryptoService.GetContainerNames().FirstOrDefault(c => c.Container == container);
+            if (c == null)
+            {
+                throw new InvalidOperationException("Не удалось прочитать токен.");
+            }
         }
 
         _cryptoService.LoadContainer(c);
