@@ -21,7 +21,7 @@ internal class CertificatePackageMappingsProfile : Profile
         CreateMap<Certificate, Contracts.Models.Certificate>()
             .AfterMap((s, d) =>
             {
-                var cert = new X509Certificate2(s.Data);
+                using var cert = new X509Certificate2(s.Data);
                 d.Subject = cert.Subject;
                 d.NotBefore = cert.NotBefore;
                 d.NotAfter = cert.NotAfter;
