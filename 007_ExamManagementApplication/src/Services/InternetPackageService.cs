@@ -145,7 +145,7 @@ internal class InternetPackageService : IInternetPackageService
         }
         catch (Exception ifp)
         {
-            _logger.LogError("Ошибка загрузки интернет-пакета", ifp);
+            _logger.LogError(ifp, "Ошибка загрузки интернет-пакета");
             return new InternetPackageCheckResult
             {
                 FileName = packageFileName,
@@ -212,6 +212,9 @@ internal class InternetPackageService : IInternetPackageService
             }
 
             var metadata = await _fullPackageService.ReadMetadataByPathAsync(fullFileName);
+            if (metadata == null)
+                throw new InvalidOperationException(
+                    "Загрузка запрещена. Неправильный формат файла или интернет-пакет поврежден");
             var internetPackage = await _repository.ExecuteAsync(async ctx =>
             {
                 var existingIp = await ctx.InternetPackages.FirstOrDefaultAsync(p =>
@@ -291,11 +294,12 @@ internal class InternetPackageService : IInternetPackageService
 
                     await _fullPackageService.SaveFileAsync(fullFileName);
 
-                    if (existingIp != null)
-                        await _fullPackageService.DeleteFileAsync(existingIp.PackageHash);
-
                     await ctx.SaveChangesAsync();
                     await tran.CommitAsync();
+
+                    if (existingIp != null)
+                        try { await _fullPackageService.DeleteFileAsync(existingIp.PackageHash); }
+                        catch (Exception deleteEx) { _logger.LogWarning(deleteEx, "Не удалось удалить файл предыдущего интернет-пакета"); }
 
                     return _mapper.Map<InternetPackage>(iPack);
                 }
@@ -314,7 +318,7 @@ internal class InternetPackageService : IInternetPackageService
         }
         catch (Exception ex)
         {
-            _logger.LogError("Ошибка загрузки интернет-пакета", ex);
+            _logger.LogError(ex, "Ошибка загрузки интернет-пакета");
             return new InternetPackageUploadResult
             {
                 Success = false,
@@ -376,11 +380,12 @@ internal class InternetPackageService : IInternetPackageService
                         await ctx.InternetPackages.FirstOrDefaultAsync(p =>
                             p.SubjectCode == metadata.SubjectCode && p.ExamDate == metadata.ExamDate);
 
+                    string oldHash = null;
                     if (existingPackage != null)
                     {
-                        if (_fullPackageService.FileExists(existingPackage.PackageHash))
-                            await _fullPackageService.DeleteFileAsync(existingPackage.PackageHash);
-                        await _fullPackageService.SaveFileAsync(fullFileName);
+                        oldHash = existingPackage.PackageHash;
+                        if (oldHash != hash || !_fullPackageService.FileExists(hash))
+                            await _fullPackageService.SaveFileAsync(fullFileName);
 
                         existingPackage.PackageHash = hash;
                         existingPackage.FileName = Path.GetFileName(fullFileName);
@@ -389,10 +394,12 @@ internal class InternetPackageService : IInternetPackageService
                     }
                     else
                     {
-                        await _fullPackageService.SaveFileAsync(fullFileName);
-
                         var subjects = await _scheduleManager.GetSubjectsAsync();
                         var sub = subjects.FirstOrDefault(s => s.SubjectCode == metadata.SubjectCode);
+                        if (sub == null)
+                            throw new InvalidOperationException($"В справочнике отсутствует предмет с кодом {metadata.SubjectCode}.");
+
+                        await _fullPackageService.SaveFileAsync(fullFileName);
 
                         existingPackage = new Entities.InternetPackage
                         {
@@ -415,6 +422,9 @@ internal class InternetPackageService : IInternetPackageService
 
                     await ctx.SaveChangesAsync();
                     await tran.CommitAsync();
+                    if (oldHash != null && oldHash != hash && _fullPackageService.FileExists(oldHash))
+                        try { await _fullPackageService.DeleteFileAsync(oldHash); }
+                        catch (Exception deleteEx) { _logger.LogWarning(deleteEx, "Не удалось удалить файл предыдущего интернет-пакета"); }
                     resultPackageDto = _mapper.Map<InternetPackage>(existingPackage);
                 }
                 catch (Exception ex)
@@ -433,7 +443,7 @@ internal class InternetPackageService : IInternetPackageService
         }
         catch (Exception ifp)
         {
-            _logger.LogError("Ошибка при загрузке интернет-пакета", ifp);
+            _logger.LogError(ifp, "Ошибка при загрузке интернет-пакета");
             return new InternetPackageUploadResult
             {
                 Success = false,
@@ -465,7 +475,7 @@ internal class InternetPackageService : IInternetPackageService
         }
         catch (Exception er)
         {
-            _logger.LogError("Ошибка при попытке удаления FullPackage", er);
+            _logger.LogError(er, "Ошибка при попытке удаления FullPackage");
         }
 
         return deletedNames;
