@@ -31,6 +31,6 @@ internal class TokenChecker : ITokenChecker
         if (chkItem.Completed != isCompleted)
             await _checklistService.SetStatusAsync(chkItem.Id, isCompleted);
 
-        return chkItem?.Completed ?? false;
+        return isCompleted;
     }
 }
