@@ -31,7 +31,7 @@ internal class ExamManagementMigrationService
         }
         catch (Exception e)
         {
-            _logger.LogError("db migration error", e);
+            _logger.LogError(e, "db migration error");
         }
     }
 }
