@@ -54,7 +54,7 @@ internal class DemoBlankTemplateSource : IDemoBlankTemplateSource
 
         if (string.IsNullOrEmpty(manifestResourceName))
         {
-            throw new InvalidOperationException($"Не удалось найти файл ресурсов {manifestResourceName}.");
+            throw new InvalidOperationException($"Не удалось найти файл ресурсов {blankResourceName} / {defaultBlankResourceName}.");
         }
 
         using (var stream = resourceAssembly.GetManifestResourceStream(manifestResourceName))
