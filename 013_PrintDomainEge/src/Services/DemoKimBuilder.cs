@@ -166,6 +166,7 @@ internal class DemoKimBuilder : IDemoKimBuilder
         return new KimPdf
         {
             BrNumber = KimStructure.BrNumber,
+                KimNumber = KimStructure.KimNumber,
                 BrBlankType = KimStructure.BrBlankType,
                 PageCount = pages,
                 Pdf = ms.ToArray()
