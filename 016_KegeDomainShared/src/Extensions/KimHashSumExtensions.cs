@@ -49,7 +49,7 @@ public static class KimHashSumExtensions
     /// </summary>
     public static string GetSha512Hash(string input)
     {
-        var sha512Hash = new SHA512Managed();
+        using var sha512Hash = new SHA512Managed();
         var hash = sha512Hash.ComputeHash(Encoding.UTF8.GetBytes(input));
         var sBuilder = new StringBuilder();
 
