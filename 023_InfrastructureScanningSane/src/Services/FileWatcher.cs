@@ -528,14 +528,17 @@ internal sealed class FileWatcher : IFileWatcher, IDisposable
         {
             // Once tracking is cleared, a restart followed by a flush hands on again every
             // matching file still in the folder.
-            _trackedFiles.Clear();
-            _processingTasks.Clear();
             watcherCts?.Dispose();
 
             lock (_sync)
             {
-                _directory = null;
-                _searchPattern = null;
+                if (!_started)
+                {
+                    _trackedFiles.Clear();
+                    _processingTasks.Clear();
+                    _directory = null;
+                    _searchPattern = null;
+                }
             }
         }
 
