@@ -137,8 +137,7 @@ internal class SaneScannerService(ILogger<SaneScannerService> logger)
 
         try
         {
-            var batchPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-			var startInfo = CreateProcessStartInfo(deviceName, format, options, batchPath);
+			var startInfo = CreateProcessStartInfo(deviceName, format, options);
 
 			process = new Process { StartInfo = startInfo };
             process.Start();
@@ -162,8 +161,8 @@ internal class SaneScannerService(ILogger<SaneScannerService> logger)
 				if (!string.IsNullOrWhiteSpace(error))
 				{
 					logger.LogError("scanimage stderr: {Error}", error);
-					error.ThrowUiError();
 				}
+				error.ThrowUiError();
 			}
 			if (outputStream.Length == 0)
 			{
@@ -189,6 +188,7 @@ internal class SaneScannerService(ILogger<SaneScannerService> logger)
             if (process is not null)
             {
                 KillProcess(process);
+                process.Dispose();
             }
             _scanLock.Release();
         }
