@@ -38,7 +38,7 @@ namespace Files.Core.Dir
                     }
                     catch (UnauthorizedAccessException) 
 					{
-                        if (UnauthorizedAccess != null)
+                        if (UnauthorizedAccess != null && UnauthorizedAccess(di))
                         {
                             try
                             {
