@@ -37,7 +37,7 @@ namespace Files.Core.Dir
                     }
                     catch (UnauthorizedAccessException) 
                     {
-                        if (UnauthorizedAccess != null)
+                        if (UnauthorizedAccess != null && UnauthorizedAccess(di))
                         {
                             try
                             {
