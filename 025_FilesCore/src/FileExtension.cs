@@ -57,7 +57,12 @@ namespace Files.Core
         {
             if (readFromStart) input.Position = 0;
             var buffer = new byte[input.Length - input.Position];
-            input.Read(buffer, 0, buffer.Length);
+            var offset = 0;
+            int read;
+            while (offset < buffer.Length && (read = input.Read(buffer, offset, buffer.Length - offset)) > 0)
+            {
+                offset += read;
+            }
             return buffer;
         }
 
