@@ -119,6 +119,10 @@ namespace Files.Core
                         "При сохранении файла произошла ошибка (01), возможно диск поврежден. Повторите сохранение или выберите другой путь для сохранения.");
                 }
             }
+            catch (SaveFileException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 throw new SaveFileException(
