@@ -134,28 +134,33 @@ internal class ExportTestPackageBuilder : ExportPackageBuilder, IExportTestPacka
             Directory.CreateDirectory(tempFolder);
         }
 
-        // Сохранение изображений скан-копий во временную папку
-        var count = 0;
-        // Files are numbered by position after sorting by Order, starting at 1, so gaps or
-        // duplicates in Order never reach the file names.
-        foreach (var scan in Scans.OrderBy(s => s.Order))
+        try
         {
-            count++;
-            var fileName = GenerateScanFileName(count, scan, ".tiff");
-            var content = DecodeImage(scan.ScanFile.Data, scan.ScanSessionId);
-            // The async TIFF conversion is blocked on synchronously, so scans are converted one at
-            // a time on the calling thread.
-            var image = ImgService.ConvertToTiffAsync(content).GetAwaiter().GetResult();
-            FileSaver.Save(Path.Combine(tempFolder, fileName), image);
+            // Сохранение изображений скан-копий во временную папку
+            var count = 0;
+            // Files are numbered by position after sorting by Order, starting at 1, so gaps or
+            // duplicates in Order never reach the file names.
+            foreach (var scan in Scans.OrderBy(s => s.Order))
+            {
+                count++;
+                var fileName = GenerateScanFileName(count, scan, ".tiff");
+                var content = DecodeImage(scan.ScanFile.Data, scan.ScanSessionId);
+                // The async TIFF conversion is blocked on synchronously, so scans are converted one at
+                // a time on the calling thread.
+                var image = ImgService.ConvertToTiffAsync(content).GetAwaiter().GetResult();
+                FileSaver.Save(Path.Combine(tempFolder, fileName), image);
+            }
+
+            // Архивирование
+            var fileFullName = Path.Combine(path, GetPackageFileName(createDateTime, prefix, ".zip"));
+            _zipHelper.CompressDirectory(tempFolder, fileFullName, null);
+
+            return fileFullName;
         }
-
-        // Архивирование
-        var fileFullName = Path.Combine(path, GetPackageFileName(createDateTime, prefix, ".zip"));
-        _zipHelper.CompressDirectory(tempFolder, fileFullName, null);
-
-        // Очистка
-        Directory.Delete(tempFolder, true);
-        
-        return fileFullName;
+        finally
+        {
+            // Очистка
+            Directory.Delete(tempFolder, true);
+        }
     }
 }
