@@ -8,21 +8,30 @@ namespace Shared.Application.Services;
 public class CacheScopeManager : ICacheScopeManager
 {
     private readonly ConcurrentDictionary<string, CancellationTokenSource> _scopes = new();
+    private readonly object _sync = new();
 
     public MemoryCacheEntryOptions CreateOptions(string scopeKey)
     {
-        var tokenSource = _scopes.GetOrAdd(scopeKey, _ => new CancellationTokenSource());
+        CancellationToken token;
+        lock (_sync)
+        {
+            var tokenSource = _scopes.GetOrAdd(scopeKey, _ => new CancellationTokenSource());
+            token = tokenSource.Token;
+        }
         var options = new MemoryCacheEntryOptions();
-        options.AddExpirationToken(new CancellationChangeToken(tokenSource.Token));
+        options.AddExpirationToken(new CancellationChangeToken(token));
         return options;
     }
 
     public void Invalidate(string scopeKey)
     {
-        if (_scopes.TryRemove(scopeKey, out var tokenSource))
+        lock (_sync)
         {
-            tokenSource.Cancel();
-            tokenSource.Dispose();
+            if (_scopes.TryRemove(scopeKey, out var tokenSource))
+            {
+                tokenSource.Cancel();
+                tokenSource.Dispose();
+            }
         }
     }
 }
