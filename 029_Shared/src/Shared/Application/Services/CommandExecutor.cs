@@ -18,7 +18,7 @@ public class CommandExecutor : ICommandExecutor
         var result = string.Empty;
         try
         {
-            var processInfo = new Process();
+            using var processInfo = new Process();
             processInfo.StartInfo = new ProcessStartInfo();
             processInfo.StartInfo.FileName = executableFilePath;
             processInfo.StartInfo.UseShellExecute = false;
