@@ -56,7 +56,7 @@ public class ComputerInfoService : IComputerInfoService
             {
                 FileName = "/bin/bash",
                 Arguments =
-                    "-c \"(echo *Информация о процессоре* && lscpu && echo *Информация об оперативной памяти* && free && echo  *Информация о пространстве на дисках* && df -h && echo *Информация о подключенных USB устройств* && lsusb -vt && echo *Информация об аудиоустройстве*  && lspci | grep -i audio && echo  *Информация об всех PCI устройств* && lspci && echo  *Информация о подключенных сканерах* && scanimage -L && echo *Информация о дополнительных настройках сканера* && scanimage -A && echo  *Информация о настроенных принтерах CUPS* && ls /etc/cups/ppd && echo *Информация о подключенных принтерах и их состоянии* && lpstat -p && echo *Информация о сетевом оборудовании* && inxi -n)\"",
+                    "-c \"(echo *Информация о процессоре* ; lscpu ; echo *Информация об оперативной памяти* ; free ; echo  *Информация о пространстве на дисках* ; df -h ; echo *Информация о подключенных USB устройств* ; lsusb -vt ; echo *Информация об аудиоустройстве*  ; lspci | grep -i audio ; echo  *Информация об всех PCI устройств* ; lspci ; echo  *Информация о подключенных сканерах* ; scanimage -L ; echo *Информация о дополнительных настройках сканера* ; scanimage -A ; echo  *Информация о настроенных принтерах CUPS* ; ls /etc/cups/ppd ; echo *Информация о подключенных принтерах и их состоянии* ; lpstat -p ; echo *Информация о сетевом оборудовании* ; inxi -n)\"",
                 RedirectStandardOutput = true,
                 UseShellExecute = false
             };
@@ -169,8 +169,8 @@ public class ComputerInfoService : IComputerInfoService
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex.Message, ex);
-                throw new Exception("Не удалось получить информацию о компьютере.");
+                _logger.LogError(ex, "Не удалось получить информацию о компьютере.");
+                throw new Exception("Не удалось получить информацию о компьютере.", ex);
             }
         }
 
