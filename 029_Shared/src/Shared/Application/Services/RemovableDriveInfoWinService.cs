@@ -20,7 +20,7 @@ internal class RemovableDriveInfoWinService : IRemovableDriveInfoService
         if (!bool.TryParse(_config["SaveOnDesktop"], out var saveOnDesktop))
             saveOnDesktop = false;
         
-        var drives = DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Removable).Select(d => new RemovableDriveInfo
+        var drives = DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Removable && d.IsReady).Select(d => new RemovableDriveInfo
         {
             Label = d.VolumeLabel, 
             Path = d.Name,
