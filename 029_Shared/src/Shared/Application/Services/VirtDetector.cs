@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Microsoft.Extensions.Logging;
@@ -28,7 +29,15 @@ public class VirtDetector
         };
 
         using var process = new Process { StartInfo = startInfo };
-        process.Start();
+        try
+        {
+            process.Start();
+        }
+        catch (Win32Exception ex)
+        {
+            _logger.LogDebug($"{nameof(VirtDetector)}.{nameof(DetectAsync)} could not start process: {ex.Message}.");
+            return false;
+        }
         // Standard output is read to the end before waiting for exit, so a full pipe cannot stall
         // the child.
         var stdout = await process.StandardOutput.ReadToEndAsync();
