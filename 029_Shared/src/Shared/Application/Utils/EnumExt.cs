@@ -6,7 +6,8 @@ public static class EnumExt
     {
         foreach (Enum value in Enum.GetValues(flags.GetType()))
         {
-            if (flags.HasFlag(value) && !IsCombinedValue(Convert.ToInt32(value)))
+            if (flags.HasFlag(value) && !IsCombinedValue(Convert.ToInt32(value))
+                && (Convert.ToInt32(value) != 0 || Convert.ToInt32(flags) == 0))
             {
                 yield return (T)value;
             }
