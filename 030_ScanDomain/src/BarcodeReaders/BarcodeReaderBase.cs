@@ -70,7 +70,7 @@ internal abstract class BarcodeReaderBase
     {
         var bytes = new byte[imgSource.Length];
         imgSource.CopyTo(bytes, 0);
-        var img = await Image.LoadAsync<Rgba32>(new MemoryStream(bytes));
+        using var img = await Image.LoadAsync<Rgba32>(new MemoryStream(bytes));
 
         // crop
         var crop = GetArea(area, img.Height, img.Width);
