@@ -64,8 +64,8 @@ public class StatNotFullVed(StatParams statParams) : StatBase(statParams)
             // 2, 3, 3 is complete, while 1, 3 or 1, 2, 4 is not.
             if (checkSetKeys.SequenceEqual(setKeys))
             {
-                //не смещеный комплект, вернуть пустой список
-                return new List<IFilterable>();
+                //не смещеный комплект, пропустить
+                continue;
             }
 
             var checkExistsIdList = formQrInfoSet.Select(s => s.Key).ToList();
