@@ -54,7 +54,7 @@ internal class ImageService : IImageService
     public async Task<BadFormatType> CheckImageFormatAsync(byte[] image)
     {
         BadFormatType type = BadFormatType.Ok;
-        var format = await Image.LoadAsync<Rgba32>(new MemoryStream(image));
+        using var format = await Image.LoadAsync<Rgba32>(new MemoryStream(image));
         double hrz = 0, vrt = 0;
         // Any other resolution unit leaves both values at 0, so the image gets BadResolution and,
         // for any non-empty image, BadSize.
@@ -99,7 +99,7 @@ internal class ImageService : IImageService
     /// </summary>
     public async Task<bool> IsEmpty(byte[] image)
     {
-        var format = await Image.LoadAsync<Rgba32>(new MemoryStream(image));
+        using var format = await Image.LoadAsync<Rgba32>(new MemoryStream(image));
         var fs = format.Width * format.Height;
         var wsc = 0;
         var bsc = 0;
@@ -126,7 +126,7 @@ internal class ImageService : IImageService
         var format = manager.FindFormatByMimeType(mimeType);
         using var ms = new MemoryStream(image);
         using var msOut = new MemoryStream();
-        var origin = await Image.LoadAsync(ms);
+        using var origin = await Image.LoadAsync(ms);
         origin.Mutate(x => x.Rotate(angle));
         await origin.SaveAsync(msOut, format);
         return msOut.ToArray();
@@ -155,7 +155,7 @@ internal class ImageService : IImageService
         var manager = Configuration.Default.ImageFormatsManager;
         var format = manager.FindFormatByMimeType(mimeType);
         using var msOut = new MemoryStream();
-        var origin = await Image.LoadAsync<Rgba32>(new MemoryStream(image));
+        using var origin = await Image.LoadAsync<Rgba32>(new MemoryStream(image));
         var angle = _orientationService.CalcAngle(new System.Drawing.Size(origin.Width, origin.Height), barcodes, blankType, blankSubType);
         // A zero angle returns the original bytes, so no re-encode happens.
         if (angle == 0)
@@ -173,7 +173,7 @@ internal class ImageService : IImageService
     public async Task<byte[]> ConvertToTiffAsync(byte[] image)
     {
         using var msOut = new MemoryStream();
-        var origin = await Image.LoadAsync<Rgba32>(new MemoryStream(image));
+        using var origin = await Image.LoadAsync<Rgba32>(new MemoryStream(image));
         // This sets only metadata and does not resample, so later checks read 300 dpi whatever the
         // source was.
         origin.Metadata.ResolutionUnits = PixelResolutionUnit.PixelsPerInch;
