@@ -9,6 +9,7 @@ public class NetworkMonitorService
 {
     private readonly IHubContext<NetworkHub> _hubContext;
     private CancellationTokenSource? _cts;
+    private readonly object _sync = new();
     /// <summary>
     /// Null until the first check, so the first result is always broadcast.
     /// </summary>
@@ -21,19 +22,26 @@ public class NetworkMonitorService
 
     public void Start()
     {
-        // Calling Start again while the loop runs does nothing.
-        if (_cts != null) return;
+        lock (_sync)
+        {
+            // Calling Start again while the loop runs does nothing.
+            if (_cts != null) return;
 
-        _cts = new CancellationTokenSource();
-        _ = Task.Run(() => MonitorLoop(_cts.Token));
+            _cts = new CancellationTokenSource();
+            var token = _cts.Token;
+            _ = Task.Run(() => MonitorLoop(token));
+        }
     }
 
     public void Stop()
     {
-        _cts?.Cancel();
-        _cts = null;
-        // Cleared so the next Start broadcasts its first result again.
-        _lastState = null;
+        lock (_sync)
+        {
+            _cts?.Cancel();
+            _cts = null;
+            // Cleared so the next Start broadcasts its first result again.
+            _lastState = null;
+        }
     }
 
     private async Task MonitorLoop(CancellationToken token)
