@@ -27,9 +27,9 @@ namespace Voice.Domain.Ege.Services
 			string mask = $"Instruction{subjectCode:00}{(isOvz ? "OVZ" : string.Empty)}{themeSuffix}";
 
 			var assembly = GetType().Assembly;
-			// The first resource name containing the mask is used, not an exact match.
+			// The first resource name containing the mask followed by an extension or the end of the name is used.
 			var resourceName = assembly.GetManifestResourceNames()
-				.FirstOrDefault(x => x.Contains(mask));
+				.FirstOrDefault(x => x.Contains(mask + ".") || x.EndsWith(mask));
 
 			if (string.IsNullOrEmpty(resourceName))
 			{
