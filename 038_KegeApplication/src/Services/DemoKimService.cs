@@ -127,6 +127,8 @@ internal class DemoKimService : IDemoKimService
         return await _repository.ExecuteAsync(async ctx =>
         {
             var demoKim = await GetDemoKimAsync(kegeKimId);
+            if (demoKim is null)
+                throw new InvalidOperationException("В БД нет записей о КИМ");
             var kegeKimStructure = await ReadKimStructure(demoKim.ExamModuleId, demoKim.KimNumber);
             return MergeTasks(demoKim.KegeTasks.ToList(), kegeKimStructure.Questions); 
         });
