@@ -253,7 +253,7 @@ namespace Kege.Application.Services
 
                     foreach (var answer in answers)
                     {
-                        if (answer.Id is null)
+                        if (answer.Id is null || existing.All(x => x.Id != answer.Id))
                         {
                             toAdd.Add(new KegeAnswer
                             {
@@ -279,15 +279,16 @@ namespace Kege.Application.Services
                     await ctx.SaveChangesAsync();
                 });
             }
-            catch
+            catch (Exception e)
             {
-                throw new Exception();
+                _logger.LogError(e.ToString());
+                throw new Exception(e.Message, e);
             }
         }
 
         public async Task<List<KegeTaskStructure>> GetTasksByKimId(Guid kegeKimId)
         {
-            var kegeKim = await GetKegeKimAsync(kegeKimId);
+            var kegeKim = await GetKegeKimAsync(kegeKimId) ?? throw new InvalidOperationException($"КИМ не найден.");
             var kimInfo = _kimReader.ReadKim(kegeKim.ExamModuleId, kegeKim.KimNumber);
             var questions = _mapper.Map<KegeKimStructure>(kimInfo);
 
@@ -337,7 +338,7 @@ namespace Kege.Application.Services
 
             try
             {
-                System.Diagnostics.Process.Start(processInfo); // открыть папку в проводнике
+                using var process = System.Diagnostics.Process.Start(processInfo); // открыть папку в проводнике
             }
             catch (System.ComponentModel.Win32Exception e)
             {
@@ -687,7 +688,7 @@ namespace Kege.Application.Services
                 sb.Append("<tr>");
                 for (var col = 0; col < width; col++)
                 {
-                    var val = values.FirstOrDefault(a => a.Row == row && a.Column == col)?.Value ?? "&nbsp;";
+                    var val = values.FirstOrDefault(a => a.Row == row && a.Column == col)?.Value ?? "\u00A0";
                     sb.Append($"<td>{SplitAnswerValue(val)}</td>");
                 }
 
@@ -700,7 +701,7 @@ namespace Kege.Application.Services
         private string SplitAnswerValue(string? val, int chunkSize = 20)
         {
             var chunks = Enumerable.Range(0, (val.Length + chunkSize - 1) / chunkSize)
-                .Select(i => val.Substring(i * chunkSize, Math.Min(chunkSize, val.Length - i * chunkSize)));
+                .Select(i => System.Net.WebUtility.HtmlEncode(val.Substring(i * chunkSize, Math.Min(chunkSize, val.Length - i * chunkSize))));
 
             return string.Join("<br>", chunks);
         }
