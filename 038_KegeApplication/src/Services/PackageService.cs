@@ -277,6 +277,11 @@ public class PackageService : IPackageService
 
         List<string> dir = await GenerateCoverDocsAsync(exported, targetPath);
 
+        if (dir.Count == 0)
+        {
+            throw new InvalidOperationException("Нет ответов для экспорта");
+        }
+
         return new File()
         {
             Name = dir.First()
