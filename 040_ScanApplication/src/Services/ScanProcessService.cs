@@ -28,6 +28,7 @@ namespace Scan.Application.Services;
 internal class ScanProcessService : IScanProcessService
 {
     private static RecognitionService _recognitionService;
+    private static readonly object _recognitionLock = new();
     private readonly IApiRegistrationService _apiRegistrationService;
     private readonly IBarcodeReaderService _bcReaderService;
     private readonly IBlankTypeService _btService;
@@ -166,10 +167,11 @@ internal class ScanProcessService : IScanProcessService
             FileAccess.Read,
             FileShare.None,
             4096,
-            FileOptions.DeleteOnClose);
+            FileOptions.None);
 
         var buffer = new byte[fs.Length];
         await fs.ReadAsync(buffer, 0, (int)fs.Length, token).ConfigureAwait(false);
+        await fs.DisposeAsync();
 
         _logger.LogInformation("detecting barcodes");
         await ProcessImageAsync(new ProcessImageArgument
@@ -180,6 +182,8 @@ internal class ScanProcessService : IScanProcessService
             FileData = buffer,
             LastWriteTime = scanTime
         });
+
+        File.Delete(input.FileName);
     }
 
     public async Task ProcessImageAsync(Guid scanId)
@@ -246,21 +250,27 @@ internal class ScanProcessService : IScanProcessService
 
     private RecognitionService GetOrCreateRecognitionClient()
     {
-        if (_recognitionService == null)
+        lock (_recognitionLock)
         {
-            var baseUrl = _apiRegistrationService.GetBaseUrl("recognition");
-            _logger.LogInformation("Create Recognition service proxy. BaseUrl: " + baseUrl + ".");
-            _recognitionService = new RecognitionService(baseUrl, new HttpClient());
-        }
+            if (_recognitionService == null)
+            {
+                var baseUrl = _apiRegistrationService.GetBaseUrl("recognition");
+                _logger.LogInformation("Create Recognition service proxy. BaseUrl: " + baseUrl + ".");
+                _recognitionService = new RecognitionService(baseUrl, new HttpClient());
+            }
 
-        return _recognitionService;
+            return _recognitionService;
+        }
     }
 
     private void DestroyRecognitionClient()
     {
         _logger.LogInformation("Destroy Recognition service proxy.");
-        _recognitionService?.Dispose();
-        _recognitionService = null;
+        lock (_recognitionLock)
+        {
+            _recognitionService?.Dispose();
+            _recognitionService = null;
+        }
     }
 
     private async Task ProcessImageAsync(ProcessImageArgument input)
@@ -391,6 +401,8 @@ internal class ScanProcessService : IScanProcessService
 
     private void RegisterBadFormatImage(int scanSessionId, BadFormatType badFormat)
     {
-        _cache.Set($"{nameof(scanSessionId)}_{scanSessionId}", badFormat);
+        var cacheKey = $"{nameof(scanSessionId)}_{scanSessionId}";
+        _cache.TryGetValue(cacheKey, out BadFormatType existing);
+        _cache.Set(cacheKey, existing | badFormat);
     }
 }
