@@ -271,7 +271,8 @@ internal class ScanService : Contracts.Services.IScanService, Domain.Shared.Cont
                 .Select(s => new
                 {
                     Scan = s,
-                    s.ScanSession.AuditoriumExam.Auditorium.ExamModule.Exam.SubjectCode
+                    s.ScanSession.AuditoriumExam.Auditorium.ExamModule.Exam.SubjectCode,
+                    s.ScanSession.AuditoriumExamId
                 })
                 .FirstOrDefaultAsync();
 
@@ -287,6 +288,7 @@ internal class ScanService : Contracts.Services.IScanService, Domain.Shared.Cont
             scan.SubjectCode = blankInfo.SubjectCode;
 
             await ctx.SaveChangesAsync();
+            _cache.Remove($"scans_{blankInfo.AuditoriumExamId}");
         });
     }
 
