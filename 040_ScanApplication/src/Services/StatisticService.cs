@@ -156,7 +156,7 @@ public class StatisticService : IStatisticService, IScanStatsService
         return await _repository.ExecuteAsync(async ctx =>
         {
             var exportedAuditoriumCount = await ctx.ScanAuditoriumExams
-                .Where(s => s.Auditorium.Code != 10000 && s.Auditorium.ExamModuleId == examModuleId && s.ExportTime.HasValue)
+                .Where(s => !s.IsDeleted && s.Auditorium.Code != 10000 && s.Auditorium.ExamModuleId == examModuleId && s.ExportTime.HasValue)
                 .CountAsync();
 
             var stats = await ctx.ScanStatisticItems
@@ -255,7 +255,7 @@ public class StatisticService : IStatisticService, IScanStatsService
         }
         catch (Exception e)
         {
-            _logger.LogError("Ошибка при пересчете статистики", e);
+            _logger.LogError(e, "Ошибка при пересчете статистики");
             throw;
         }
     }
