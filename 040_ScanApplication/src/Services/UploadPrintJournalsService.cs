@@ -41,14 +41,14 @@ internal class UploadPrintJournalsService(
 		var em = await _examModulesService.GetExamModuleAsync(examModuleId);
 
 		// файлы журналов, которые заданы в виде путей
-		var files = filePaths.ToDictionary(path => Path.GetFileName(path), path => File.ReadAllBytes(path));
+		var files = filePaths.Select(path => new KeyValuePair<string, string>(Path.GetFileName(path), path)).ToList();
 
 		foreach (var file in files)
 		{
 			Domain.Shared.Contracts.PrintJournal journal;
 			try
 			{
-				journal = await _reader.ReadAsync(file.Key, file.Value);
+				journal = await _reader.ReadAsync(file.Key, File.ReadAllBytes(file.Value));
 			}
 			catch (Exception ex)
 			{
