@@ -59,12 +59,14 @@ internal class AudioEncoder : IAudioEncoder
             };
 
             using var process = Process.Start(startInfo);
-            var errors = process!.StandardError.ReadToEnd();
+            var errorsTask = process!.StandardError.ReadToEndAsync();
+            _ = process.StandardOutput.ReadToEndAsync();
             if (process != null && !process.WaitForExit(30000))
             {
                 process.Kill();
                 throw new Exception("FFmpeg timeout");   
             }
+            var errors = errorsTask.Result;
             if (process.ExitCode != 0)
                 throw new Exception($"FFmpeg exited with code {process.ExitCode}. Errors: {errors}");
 
