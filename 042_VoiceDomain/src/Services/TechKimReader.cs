@@ -74,7 +74,7 @@ internal class TechKimReader(IMapper mapper) : ITechKimReader
 
     internal static byte[]? GetResourceData(Assembly assembly1, string s)
     {
-        var resourceStream = assembly1.GetManifestResourceStream(s);
+        using var resourceStream = assembly1.GetManifestResourceStream(s);
         if (resourceStream == null)
         {
             // Returns null for an unknown resource name, so Pdf or audio Data can be null.
