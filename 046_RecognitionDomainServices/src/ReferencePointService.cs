@@ -20,13 +20,13 @@ public class ReferencePointService : IReferencePointService
     public List<Point> Find(byte[] image)
     {
         // decode
-        var mat = Cv2.ImDecode(image, ImreadModes.Grayscale); // gray
+        using var mat = Cv2.ImDecode(image, ImreadModes.Grayscale); // gray
 
         // blur
         Cv2.GaussianBlur(mat, mat, new Size(5, 5), 0);
 
         // binarization
-        var binary = new Mat();
+        using var binary = new Mat();
         // The inverted threshold makes dark marks the white foreground that FindContours traces.
         Cv2.AdaptiveThreshold(
             mat,
@@ -39,7 +39,7 @@ public class ReferencePointService : IReferencePointService
         );
 
         // remove noise
-        var kernel = Cv2.GetStructuringElement(MorphShapes.Rect, new Size(3, 3));
+        using var kernel = Cv2.GetStructuringElement(MorphShapes.Rect, new Size(3, 3));
         Cv2.MorphologyEx(binary, binary, MorphTypes.Open, kernel);
 
         // objects detect
@@ -84,10 +84,10 @@ public class ReferencePointService : IReferencePointService
                 continue;
 
             // filling check
-            var roi = new Mat(mat, rect);
+            using var roi = new Mat(mat, rect);
 
-            Mat mean = new Mat();
-            Mat stddev = new Mat();
+            using Mat mean = new Mat();
+            using Mat stddev = new Mat();
 
             Cv2.MeanStdDev(
                 roi,
