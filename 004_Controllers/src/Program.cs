@@ -28,7 +28,7 @@ class Program
         {
             policyBuilder.AddDefaultPolicy(policy =>
             {
-                policy.SetIsOriginAllowed((origin) => new Uri(origin).Host == "localhost")
+                policy.SetIsOriginAllowed((origin) => Uri.TryCreate(origin, UriKind.Absolute, out var uri) && uri.Host == "localhost")
                     .AllowAnyHeader()
                     .AllowAnyMethod();
             });

@@ -20,7 +20,7 @@ internal class Program
 
         builder.Services.AddCors(policyBuilder =>
             policyBuilder.AddDefaultPolicy(policy =>
-                policy.SetIsOriginAllowed(origin => new Uri(origin).Host == "localhost")
+                policy.SetIsOriginAllowed(origin => Uri.TryCreate(origin, UriKind.Absolute, out var uri) && uri.Host == "localhost")
                     .AllowAnyHeader().AllowAnyMethod()));
 
         var app = builder.Build();

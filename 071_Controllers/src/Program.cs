@@ -34,8 +34,7 @@ internal class Program
             {
                 policy.SetIsOriginAllowed((origin) =>
                 {
-                    var host = new Uri(origin).Host;
-                    return host == "localhost";
+                    return Uri.TryCreate(origin, UriKind.Absolute, out var uri) && uri.Host == "localhost";
                 })
                 .AllowAnyHeader()
                 .AllowAnyMethod();
