@@ -54,7 +54,7 @@ public class LinuxNativePrintingService : IPrintingService
 
         try
         {
-            var result = printFromMemory(p, fileContent.Length, printer.Name, printer.InstanceName, Path.GetTempFileName() + ".pdf",
+            var result = printFromMemory(p, fileContent.Length, printer.Name, printer.InstanceName, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf"),
                 options.NumberOfCopies, (int) options.Orientation, (int) options.Sides, (int) options.Color, (int) options.Quality,
                 hostUrlParam, hostErrorPathParam);
 
@@ -72,12 +72,23 @@ public class LinuxNativePrintingService : IPrintingService
             _logger.LogError("Printing error: {0}", ex);
             throw;
         }
+        finally
+        {
+            Marshal.FreeHGlobal(p);
+        }
     }
 
     public async void Print(PrinterDto printer, PrintingOptionsDto options, string fileName, string filePath, string hostUrlParam, string hostErrorPathParam)
     {
-        var fileContent = await File.ReadAllBytesAsync(filePath);
-        Print(printer, options, fileName, fileContent, hostUrlParam, hostErrorPathParam);
+        try
+        {
+            var fileContent = await File.ReadAllBytesAsync(filePath);
+            Print(printer, options, fileName, fileContent, hostUrlParam, hostErrorPathParam);
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError("Printing error: {0}", ex);
+        }
     }
 
     public void PerformEnumeration(string hostUrlParam, string hostEnumerationPathParam, string hostErrorPathParam, bool localOnly)
