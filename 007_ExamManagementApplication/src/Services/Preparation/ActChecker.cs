@@ -17,7 +17,7 @@ namespace ExamManagement.Application.Services.Preparation
         public async Task<bool> CompletedAsync(int examModuleId)
         {
             var checklist = await _checklistService.GetCheckListAsync(examModuleId);
-            var actSystemIssues = checklist.First(i => i.ItemType == ChecklistItemType.ActSystemStatus);
+            var actSystemIssues = checklist.FirstOrDefault(i => i.ItemType == ChecklistItemType.ActSystemStatus);
 
             return actSystemIssues?.Completed ?? false;
         }

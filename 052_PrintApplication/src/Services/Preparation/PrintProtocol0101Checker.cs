@@ -22,7 +22,7 @@ namespace Print.Application.Services.Preparation
         public async Task<bool> CompletedAsync(int examModuleId)
         {
             var checklist = await _checklistService.GetCheckListAsync(examModuleId);
-            var checklistItem = checklist.First(i => i.ItemType == ChecklistItemType.PrintProtocol0101);
+            var checklistItem = checklist.FirstOrDefault(i => i.ItemType == ChecklistItemType.PrintProtocol0101);
             return checklistItem?.Completed ?? false;
         }
     }
