@@ -38,7 +38,7 @@ internal class DemoBlankTemplateSource : IDemoBlankTemplateSource
                            ?? resourceNames.FirstOrDefault(n => n.Contains(defaultBlankResourceName));
         if (string.IsNullOrEmpty(resourceName))
         {
-            throw new InvalidOperationException($"Не удалось найти файл ресурсов {resourceName}.");
+            throw new InvalidOperationException($"Не удалось найти файл ресурсов {(string.IsNullOrEmpty(blankResourceName) ? defaultBlankResourceName : $"{blankResourceName}, {defaultBlankResourceName}")}.");
         }
 
         using Stream stream = assembly.GetManifestResourceStream(resourceName);
