@@ -166,7 +166,7 @@ internal class PrintService : IPrintService
     {
         var blankKind = printRequest.IsChina ? BlankKind.China : BlankKind.Default;
         Dbo2PrintRequest dbo2PrintRequest = await CreatePrintRequestAsync(printRequest.Count, blankKind);
-        return await GeneratePdfAsync(blankKind, dbo2PrintRequest.Numbers, false);
+        return await GeneratePdfAsync(blankKind, dbo2PrintRequest.Numbers, !dbo2PrintRequest.IsStandardWaveType);
     }
     
     private async Task<byte[]> GeneratePdfAsync(
@@ -235,7 +235,6 @@ internal class PrintService : IPrintService
                 .Select(n => new {n.BlankKind, n.Number, n.Id})
                 .Where(x => x.BlankKind == blankKind)
                 .OrderBy(x => x.Id)
-                .Take(count)
                 .ToListAsync();
             // Only one open request per key is allowed. A request counts as open until
             // ConfirmAsync sets its ConfirmDate, whatever the status.
