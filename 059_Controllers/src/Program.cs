@@ -26,7 +26,7 @@ static async Task ProcessArgs(string[] args)
   builder.Services.AddCors(policyBuilder =>
     policyBuilder.AddDefaultPolicy(policy =>
     {
-      policy.SetIsOriginAllowed(origin => new Uri(origin).Host == "localhost")
+      policy.SetIsOriginAllowed(origin => Uri.TryCreate(origin, UriKind.Absolute, out var uri) && uri.Host == "localhost")
         .AllowAnyHeader()
         .AllowAnyMethod();
     })
