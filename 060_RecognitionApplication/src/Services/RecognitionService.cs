@@ -261,7 +261,7 @@ internal class RecognitionService : IRecognitionService
         catch (Exception e)
         {
             _logger.LogError(e.Message);
-            return new RecognitionResult
+            return new RecognitionModule.Features.Recognition.Models.RecognitionResult
             {
                 ProcessedImage = imgData,
                 Success = false,
