@@ -42,8 +42,8 @@ namespace RecognitionModule.Core.Utilities
                         Y = x.Y
                     }).ToList()).BoundingRect();
 
-                    // Unboxing angle throws for an EAN-13 result that carries no ORIENTATION
-                    // entry, because angle is null then.
+                    // angle is null for a result that carries no ORIENTATION
+                    // entry.
                     result.ResultMetadata.TryGetValue(ResultMetadataType.ORIENTATION, out object angle);
 
                     // QR codes get 45 px of margin on each side. EAN-13 codes lying at 0 degrees
@@ -52,7 +52,7 @@ namespace RecognitionModule.Core.Utilities
                     // bottom.
                     if (result.BarcodeFormat == BarcodeFormat.QR_CODE)
                         rect.Inflate(45, 45);
-                    else if (result.BarcodeFormat == BarcodeFormat.EAN_13 && (int)angle == 0)
+                    else if (result.BarcodeFormat == BarcodeFormat.EAN_13 && angle is int a && a == 0)
                     {
                         rect.Inflate(25, (int)(rect.Width * 0.2));
                         rect = Rect.FromLTRB(rect.Left, rect.Top - 20, rect.Right, rect.Bottom - 25);
