@@ -21,24 +21,20 @@ namespace RecognitionModule.Extensions
         }
 
         /// <summary>
-        /// Each pass searches again from the start. If newValue equals oldValue this never ends,
-        /// because the match is found again every time.
+        /// Replaces every match in a single pass over the list, using the default equality.
         /// </summary>
         internal static void ReplaceAll<T>(this IList<T> source, T oldValue, T newValue)
         {
             if (source == null)
                 throw new ArgumentNullException("source");
 
-            int index;
-            do
+            for (int index = 0; index < source.Count; index++)
             {
-                index = source.IndexOf(oldValue);
-                if (index != -1)
+                if (EqualityComparer<T>.Default.Equals(source[index], oldValue))
                 {
                     source[index] = newValue;
                 }
             }
-            while (index != -1);
         }
 
         /// <summary>
