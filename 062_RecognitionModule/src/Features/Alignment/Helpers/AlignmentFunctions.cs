@@ -139,8 +139,8 @@ namespace RecognitionModule.Features.Alignment.Helpers
         internal List<Point2f> GetRect(Mat image)
         {
             List<Point2f> blackRectanglePoints = new();
-            var gray = image.Clone();
-            var result = new Mat();
+            using var gray = image.Clone();
+            using var result = new Mat();
 
             Cv2.Threshold(gray, result, 127, 255, ThresholdTypes.BinaryInv);
             Cv2.FindContours(result, out var contours, out var hierarchy, RetrievalModes.Tree, ContourApproximationModes.ApproxSimple);
@@ -205,7 +205,7 @@ namespace RecognitionModule.Features.Alignment.Helpers
             }
 
             // Очистка изображения от штрихкодов
-            var preparedImage = BarcodeDetector.ReturnCleanImage(image);
+            using var preparedImage = BarcodeDetector.ReturnCleanImage(image);
             // The threshold writes in place into the copy made by ReturnCleanImage, so the
             // caller's image is left unchanged.
             Cv2.Threshold(preparedImage, preparedImage, 127, 255, ThresholdTypes.Binary);
