@@ -7,8 +7,8 @@ namespace RecognitionModule.Features.Alignment.Metrics
     {
         internal double Calculate(Mat aligned, Mat template)
         {
-            Mat inverseImage1 = new();
-            Mat inverseImage2 = new();
+            using Mat inverseImage1 = new();
+            using Mat inverseImage2 = new();
 
             // Inverting makes dark ink nonzero, so the subtraction counts template ink that the
             // aligned image does not cover.
@@ -16,7 +16,7 @@ namespace RecognitionModule.Features.Alignment.Metrics
             Cv2.BitwiseNot(template, inverseImage2);
 
 
-            Mat difference = new();
+            using Mat difference = new();
             Cv2.Subtract(inverseImage2, inverseImage1, difference);
 
             var nonZeroPixels = Cv2.CountNonZero(difference);
@@ -24,7 +24,7 @@ namespace RecognitionModule.Features.Alignment.Metrics
 
             // Subtraction saturates at zero, so ink present only in the aligned image is not
             // counted.
-            return 1.0 - (double)nonZeroPixels / (totalPixels - nonZeroPixels);
+            return 1.0 - (double)nonZeroPixels / totalPixels;
         }
     }
 }
