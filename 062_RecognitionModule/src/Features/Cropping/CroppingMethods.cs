@@ -100,6 +100,7 @@ namespace RecognitionModule.Features.Cropping
             Cv2.Threshold(temp_img, new_img, 0, 255, ThresholdTypes.BinaryInv);
             HierarchyIndex[] heirs;
             Cv2.FindContours(new_img, out Point[][] points, out heirs, RetrievalModes.External, ContourApproximationModes.ApproxNone);
+            new_img.Dispose();
             
             _logger.Log(operationId, $"Поле '{field.Name}': найдено {points.Length} первоначальных контуров.", LogLevel.Trace);
 
