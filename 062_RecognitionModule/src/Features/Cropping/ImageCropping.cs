@@ -110,7 +110,7 @@ namespace RecognitionModule.Features.Cropping
                 StartPoint.X - VerifyIndentX,
                 StartPoint.Y - VerifyIndentY,
                 EndPoint.X + VerifyIndentX - (StartPoint.X - VerifyIndentX),
-                EndPoint.Y + VerifyIndentY - (StartPoint.Y - VerifyIndentX));
+                EndPoint.Y + VerifyIndentY - (StartPoint.Y - VerifyIndentY));
             using (Mat data = Helpers.GetRectedMat(Img, rect))
             {
                 // GetRectedMat already returns a copy, so this clone makes one more copy.
@@ -137,9 +137,12 @@ namespace RecognitionModule.Features.Cropping
                 Core.Logging.Models.LoggerSettings loggerSettings = new Core.Logging.Models.LoggerSettings();
                 // Parses the config through a new module instance with default logger settings.
                 Config _config = new RecognitionModule(new RecognitionSettings { UseSiftAlignment = true, LoggerSettings = loggerSettings }).GetConfig(config);
-                // The decoded image is cloned before it is passed on, so it outlives this using
-                // block.
-                return this.Crop(o_data.Clone(), _config, operationId, _logger);
+                // The decoded image is cloned before it is passed on, and the clone is released
+                // once cropping is done.
+                using (OpenCvSharp.Mat o_clone = o_data.Clone())
+                {
+                    return this.Crop(o_clone, _config, operationId, _logger);
+                }
             }
         }
     }
