@@ -13,10 +13,11 @@ internal class Contour
     /// <returns>Mat</returns>
     internal Mat CropCountour(Mat img, int threshold = 30, int padding = 2)
     {
-        var gray = new Mat();
+        using var gray = new Mat();
         Cv2.Threshold(img, gray, threshold, 255, ThresholdTypes.BinaryInv);
 
-        var rect = Cv2.BoundingRect(gray.FindNonZero());
+        using var nonZero = gray.FindNonZero();
+        var rect = Cv2.BoundingRect(nonZero);
 
         // Padding is clamped to the image edges, so the crop always lies inside img.
         var x = Math.Max(0, rect.X - padding);
