@@ -83,16 +83,16 @@ namespace RecognitionModule.Features.Recognition.Neural
             // any label that contains a match.
             var FilteredResults2 = Postprocess(results_).OrderByDescending(x => x.Confidence).ToList().Where(s => Regex.IsMatch(s.Label, regexExpression, RegexOptions.IgnoreCase)).ToList();
 
-            // First throws if no label matches the pattern, and the Skip(1).First call below
-            // throws if only one label matches.
+            // First throws if no label matches the pattern. Look-alikes of the top label are not
+            // counted as runners-up.
             var firstPlace = FilteredResults2.First();
 
-            var secondPlace = FilteredResults2.Skip(1).First();
+            var secondPlaces = FilteredResults2.Skip(1).Where(x => !IsLookAlike(firstPlace.Label, x.Label)).ToList();
 
             // Определение вероятоности результата распознавания.
-            bool correctionConfidenceResult = firstPlace.Confidence / secondPlace.Confidence > 10;
-            // Confidence becomes 0.9 only when the top candidate is more than ten times as likely
-            // as the runner-up; otherwise it is 0.5. The raw score is not returned.
+            bool correctionConfidenceResult = !secondPlaces.Any() || firstPlace.Confidence / secondPlaces.First().Confidence > 10;
+            // Confidence becomes 0.9 when there is no runner-up or the top candidate is more than
+            // ten times as likely as it; otherwise it is 0.5. The raw score is not returned.
             var confidenceResult = correctionConfidenceResult ? 0.9f : 0.5f;
 
             return new Prediction { Label = firstPlace.Label, Confidence = confidenceResult };
@@ -158,6 +158,12 @@ namespace RecognitionModule.Features.Recognition.Neural
 
             return results;
         }
+        private static bool IsLookAlike(string first, string second)
+        {
+            if (first == second) return true;
+            return GetReplaceDictionary().Any(p => (p.Key == first || p.Value.Contains(first)) && (p.Key == second || p.Value.Contains(second)));
+        }
+
         private static Dictionary<string, List<string>> GetReplaceDictionary()
         {
             // A new dictionary is built on every call. The second entry in each list is a Cyrillic
