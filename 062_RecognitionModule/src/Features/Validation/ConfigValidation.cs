@@ -84,11 +84,11 @@ internal static class ConfigValidation
                 sb.AppendLine(
                     $"В объекте Fields с именем '{fld.Name}' значение CellsCount должно быть больше 0");
 
-            // The span is one cell width plus gap, times the cell count. For example, with
-            // StartPositionX 100, EndPositionX 130, CellsGap 5 and CellsCount 4, the total is 100
-            // + 35 * 4 = 240. This counts one more gap than the rectangle built in Coordinates
-            // does.
-            var totalWidth = fld.StartPositionX + (fld.EndPositionX - fld.StartPositionX + fld.CellsGap) * fld.CellsCount;
+            // The span is one cell width plus gap, times the cell count, less the gap after the
+            // last cell. For example, with StartPositionX 100, EndPositionX 130, CellsGap 5 and
+            // CellsCount 4, the total is 100 + 35 * 4 - 5 = 235. This matches the rectangle built
+            // in Coordinates.
+            var totalWidth = fld.StartPositionX + (fld.EndPositionX - fld.StartPositionX + fld.CellsGap) * fld.CellsCount - fld.CellsGap;
             if (totalWidth > config.Width)
                 sb.AppendLine(
                     $"В объекте Fields с именем '{fld.Name}' значение StartPositionX + (EndPositionX - StartPositionX + CellsGap) * CellsCount не должно превышать Width");
