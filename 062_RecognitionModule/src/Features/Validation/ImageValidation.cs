@@ -17,13 +17,12 @@ internal static class ImageValidation
     internal static ValidationResult Validate(Mat image, Config config)
     {
         // The orientation check runs before the empty check. An empty Mat has zero width and
-        // height, so it counts as Square and can add an orientation message alongside the damage
-        // message.
+        // height, so it would count as Square; the orientation check is skipped for it.
         var result = new ValidationResult { Success = true, Error = string.Empty };
         var sb = new StringBuilder();
 
         // Проверка ориентации
-        if (!CheckOrientation(image, config))
+        if (!image.Empty() && !CheckOrientation(image, config))
         {
             sb.Append($"Ориентация изображения не соответствует шаблону");
             sb.Append(Environment.NewLine);
