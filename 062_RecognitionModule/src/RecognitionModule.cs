@@ -162,6 +162,7 @@ namespace RecognitionModule
 
                     //Побинаризуем
                     var decodedBin = new Binarization().Binarize(DecodedImage, true).ProcessedImage;
+                    DecodedImage.Dispose();
                     // Binarize returns encoded bytes, so the aligned image goes through decode,
                     // binarize, encode, and decode again before recognition gets a Mat.
                     var TotestInAlign = decodedBin.DecodeByteImage(ImreadModes.Unchanged);
@@ -172,6 +173,7 @@ namespace RecognitionModule
                         config,
                         blankType,
                         operationId);
+                    TotestInAlign.Dispose();
                     // The alignment figures are copied onto the processing result, because that
                     // result object, not the local one, is what gets returned.
                     resultProc.AlignmentRatio = PreAlignmentImageResult.AlignmentRatio;
@@ -365,9 +367,14 @@ namespace RecognitionModule
             _logger.LogSystemEvent("Вызван метод GetFieldsCoordinates");
             var result = new RecognitionAreaResult();
 
-            // There is no blank-type validation here: an unknown type throws KeyNotFoundException
-            // instead of returning an unsuccessful result.
-            var config = _configList[blankType];
+            // There is no blank-type validation here: an unknown type returns an unsuccessful
+            // result.
+            if (!_configList.TryGetValue(blankType, out var config))
+            {
+                result.Success = false;
+                result.Error = $"Конфигурация для бланка \'{blankType}\' не найдена";
+                return result;
+            }
             var validationResult = ConfigValidation.Validate(config);
             if (!validationResult.Success)
             {
