@@ -137,6 +137,9 @@ namespace Scan.Domain.Oge.Export
                 Directory.CreateDirectory(tempPath);
             }
 
+            string filepath;
+            try
+            {
             var dps = new List<DataPackageItem>();
 
             var multiTiffInAuditory = new ConcurrentDictionary<ScanMetadata, MultiTiff>();
@@ -194,13 +197,16 @@ namespace Scan.Domain.Oge.Export
 
             var targetDir = GetTargetDir(path);
             var createDateTime = DateTime.Now;
-            var filepath = Path.Combine(targetDir, GetPackageFileName(createDateTime, "BLANK", "bnk"));
+            filepath = Path.Combine(targetDir, GetPackageFileName(createDateTime, "BLANK", "bnk"));
 
             // FileMode.Create overwrites a file of the same name. The timestamp in the name, to
             // the second, separates repeated exports.
             using var fs = new FileStream(filepath, FileMode.Create, FileAccess.ReadWrite);
             DataPackageSerializer.Serialize(bnkPackage, fs);
             Logger.LogInformation("Export " + filepath + " completed!");
+            }
+            finally
+            {
             try
             {
                 // Failing to remove the temporary folder is logged and does not fail the export.
@@ -209,6 +215,7 @@ namespace Scan.Domain.Oge.Export
             catch (Exception ex)
             {
                 Logger.LogError(ex, "Ошибка удаления временной папки экспорта");
+            }
             }
 
             var fi = new FileInfo(filepath);
