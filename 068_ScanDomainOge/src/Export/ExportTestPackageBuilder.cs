@@ -101,6 +101,9 @@ namespace Scan.Domain.Oge.Export
             if (!Directory.Exists(zipDirPath))
                 Directory.CreateDirectory(zipDirPath);
 
+            try
+            {
+
             // Files are renumbered 1..n in Order sequence, so gaps in Order never reach the names.
             // The third scan becomes "_003".
             var orderedScans = Scans.OrderBy(s => s.Order);
@@ -126,9 +129,12 @@ namespace Scan.Domain.Oge.Export
             // afterwards.
             _zipHelper.CompressDirectory(zipDirPath, zipDataPath, null);
 
-            Directory.Delete(zipDirPath, true);
-
             return zipDataPath;
+            }
+            finally
+            {
+                Directory.Delete(zipDirPath, true);
+            }
         }
     }
 }
