@@ -8,9 +8,9 @@ public static class DbNameExtensions
 {
     public static string BuildConnectionString(this string dbPath, string dbName, string pass)
     {
-        // Lets configured paths use "/" on any platform by rejoining the parts with the native
+        // Lets configured paths use "/" on any platform by replacing it with the native
         // separator.
-        dbPath = Path.Combine(dbPath.Split("/"));
+        dbPath = dbPath.Replace('/', Path.DirectorySeparatorChar);
         dbPath = dbPath.Replace("%appdata%", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
             StringComparison.InvariantCultureIgnoreCase);
 
