@@ -285,10 +285,10 @@ internal class VoiceKimService : IVoiceKimService
                     }
                     catch (Exception e)
                     {
-                        _logger.LogError(
-                            $"Произошла ошибка при конвертации записи номера номера КИМ {kimNumber}.", e);
+                        _logger.LogError(e,
+                            $"Произошла ошибка при конвертации записи номера номера КИМ {kimNumber}.");
                         throw new InvalidOperationException(
-                            $"Произошла ошибка при конвертации записи номера номера КИМ {kimNumber}");
+                            $"Произошла ошибка при конвертации записи номера номера КИМ {kimNumber}", e);
                     }
 
                     var oggFile = new OggFile
@@ -503,7 +503,7 @@ internal class VoiceKimService : IVoiceKimService
         _memoryCache.Set($"voice_{examModuleId}_{kimNumber}", kim.Pdf, options);
         //Сохранение аудио в кэш
         kim.KimAudio.ForEach(a =>
-            _memoryCache.Set($"voice_audio_{examModuleId}_{kimNumber}_{a.Name}", a));
+            _memoryCache.Set($"voice_audio_{examModuleId}_{kimNumber}_{a.Name}", a, options));
 
         return result;
     }
