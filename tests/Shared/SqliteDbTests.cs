@@ -30,6 +30,9 @@ public class SqliteDbTests : IDisposable
         Assert.Equal(Path.Combine(_dir, "db", $"app_{version.Major}.{version.Minor}.db"), cs.DataSource);
         Assert.Equal("secret", cs.Password);
         Assert.Equal(SqliteOpenMode.ReadWriteCreate, cs.Mode);
+        // an absolute path keeps its root
+        var absolute = new SqliteConnectionStringBuilder(DbNameExtensions.BuildConnectionString(_dir + "/abs", "app.db", "secret"));
+        Assert.Equal(Path.Combine(_dir, "abs", $"app_{version.Major}.{version.Minor}.db"), absolute.DataSource);
     }
 
     [Fact]

@@ -21,6 +21,9 @@ public class KegeKimTests
         var c = host.Client;
         var id = await ModuleAsync(host.Exam);
         Assert.Equal("false", await c.Call("GET", $"{Api}isKimLoaded?examModuleId={id}"));
+        // a page opened from a file sends the origin "null": it is not allowed, and the route still answers
+        var fromFile = new HttpRequestMessage(HttpMethod.Get, $"{Api}isKimLoaded?examModuleId={id}") { Headers = { { "Origin", "null" } } };
+        Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(fromFile)).StatusCode);
         await c.Call("POST", $"{Api}loadInternetPackage?examModuleId={id}");
         Assert.Equal("true", await c.Call("GET", $"{Api}isKimLoaded?examModuleId={id}"));
 
@@ -90,11 +93,11 @@ public class KegeKimTests
         Assert.Equal(("42", "x"), (answers[0].AnswerValue.Single().Value, answers[1].AnswerValue.Single().Value));
         await c.Call("DELETE", $"{Api}deleteTaskAnswers?kegeTaskId={table}", status: HttpStatusCode.NoContent);
         Assert.Empty((await c.Call<List<KegeTaskStructure>>("GET", $"{Api}getTasksByKimId?kegeKimId={kim}"))[1].AnswerValue);
-        await c.Call("POST", $"{Api}saveTaskAnswers?kegeTaskId={table}", new[] { new KegeAnswerValue { Column = 1, Value = "x" } });
+        await c.Call("POST", $"{Api}saveTaskAnswers?kegeTaskId={table}", new[] { new KegeAnswerValue { Column = 1, Value = "x<y" } });
 
         // the KIM number, then each task's number and answer; table cells column by column
         var hash = (await c.Call<HashResponse>("GET", $"{Api}getAnswersHash?kimId={kim}")).HashValue;
-        Assert.Equal(KimHashSumExtensions.GetSha512Hash(Kim1 + "142" + "2" + "2" + "2x" + "2"), hash);
+        Assert.Equal(KimHashSumExtensions.GetSha512Hash(Kim1 + "142" + "2" + "2" + "2x<y" + "2"), hash);
         Assert.Equal(kim, (await c.Call<KegeKimInfo>("GET", $"{Api}getLatestKim?examModuleId={id}")).KegeKimId);
         await c.Call("PATCH", $"{Api}SetFinishDate?kegeKimId={kim}");
         var done = await c.Call<KegeKimInfo>("PATCH", $"{Api}setConfirmationDate?kimId={kim}&isAgreed=true");
@@ -109,6 +112,7 @@ public class KegeKimTests
         Assert.Contains($"Номер КИМ: {Kim1}", protocol);
         Assert.Contains(hash, protocol);
         Assert.Contains("42", protocol);
+        Assert.Contains("x<y", protocol);
 
         // a second participant who never started is an attempt that is cleared
         var other = await c.Call<KegeKimInfo>("POST", $"{Api}findKim?examModuleId={id}&regNumber={Br2}");
