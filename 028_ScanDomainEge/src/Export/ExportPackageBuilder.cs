@@ -32,6 +32,7 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Scan.Domain.Shared.Models.Recognition;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Domain.Ege.Export;
 
@@ -488,7 +489,7 @@ internal class ExportPackageBuilder : IExportPackageBuilder
         // "0055"), except that 7777 gets a fixed name.
         return !string.IsNullOrEmpty(AuditoriumName)
             ? AuditoriumName
-            : Auditorium.AuditoriumCode == 7777
+            : Auditorium.AuditoriumCode == (int)AuditoriumCodes.Staff
                 ? "Штаб"
                 : $"{Auditorium.AuditoriumCode:0000}";
     }

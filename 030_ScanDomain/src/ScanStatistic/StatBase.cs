@@ -1,5 +1,6 @@
 using Scan.Domain.Shared.Contracts.ScanStatistic;
 using Scan.Domain.Shared.Models;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Domain.ScanStatistic;
 
@@ -41,12 +42,12 @@ public abstract class StatBase : IStat<IFilterable>
 
     protected bool IsStaff()
     {
-        return StatParams.AuditoriumCode == 7777;
+        return StatParams.AuditoriumCode == (int)AuditoriumCodes.Staff;
     }
 
     protected bool IsTest()
     {
-        return StatParams.AuditoriumCode == 10000;
+        return StatParams.AuditoriumCode == (int)AuditoriumCodes.Test;
     }
 
     protected static void ThrowIfNull<T>(T arg)

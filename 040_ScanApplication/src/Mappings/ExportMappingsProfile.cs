@@ -102,7 +102,7 @@ namespace Scan.Application.Mappings
                 .AfterMap(
                     (s, d) =>
                     {
-                        d.AuditoriumCode = s.Code == 7777 ? "Штаб" : $"{s.Code:0000}";
+                        d.AuditoriumCode = s.Code == (int)AuditoriumCodes.Staff ? "Штаб" : $"{s.Code:0000}";
                         d.ExportDate = s.ExportTime;
                     });
 
@@ -110,7 +110,7 @@ namespace Scan.Application.Mappings
                 .AfterMap(
                     (s, d) =>
                     {
-                        d.AuditoriumCode = s.Code == 7777 ? "Штаб" : $"{s.Code:0000}";
+                        d.AuditoriumCode = s.Code == (int)AuditoriumCodes.Staff ? "Штаб" : $"{s.Code:0000}";
                     });
 
             this.CreateMap<List<StatItem>, BlankScanAuditorium>()

@@ -2,6 +2,7 @@ using AutoMapper;
 using Kim.ProtocolEntities.Items;
 using Scan.Application.Contracts.Models;
 using ScanSessionInfo = Kim.ProtocolEntities.Items.ScanSessionInfo;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Application.Mappings
 {
@@ -26,8 +27,8 @@ namespace Scan.Application.Mappings
                 .ForMember(d => d.DriverType, o => o.Ignore())
                 .ForMember(d => d.Error, o => o.Ignore())
                 .ForMember(d => d.HasError, o => o.Ignore())
-                .AfterMap((s, d) => d.AuditoryCode = s.AuditoriumCode == 7777 ? "Штаб" :
-                                                        (s.AuditoriumCode == 10000 ? "TestScan": $"{s.AuditoriumCode}"));
+                .AfterMap((s, d) => d.AuditoryCode = s.AuditoriumCode == (int)AuditoriumCodes.Staff ? "Штаб" :
+                                                        (s.AuditoriumCode == (int)AuditoriumCodes.Test ? "TestScan": $"{s.AuditoriumCode}"));
 
             CreateMap<ImageInfo, BarcodeInfo>()
                 .ForMember(d => d.EanCode, o => o.MapFrom(s => s.Ean13))

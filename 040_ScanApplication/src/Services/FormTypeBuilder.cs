@@ -3,6 +3,7 @@ using Kim.Extension;
 using Scan.Application.Contracts.Models;
 using Scan.Application.Contracts.Services;
 using Scheduler.Core.Enums;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Application.Services;
 
@@ -19,7 +20,7 @@ public class FormTypeBuilder : IFormTypeBuilder
     public virtual List<FormType> GetFormTypes(BlankSetType blankSetType, int auditoriumCode)
     {
         var result = new List<FormType>();
-        if (auditoriumCode == 7777)
+        if (auditoriumCode == (int)AuditoriumCodes.Staff)
             result.AddRange(new[]
             {
                 BuildFormType(FormStationCodes._1202, 1),

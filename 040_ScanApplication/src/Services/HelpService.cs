@@ -7,6 +7,7 @@ using Scan.Domain.Shared.Entities;
 using ExamManagement.Domain.Shared.Enums;
 using Scheduler.Core.Entities;
 using Scheduler.Core.Enums;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Application.Services;
 
@@ -44,6 +45,6 @@ internal class HelpService : Scan.Application.Contracts.Services.IHelpService
             throw new InvalidOperationException($"В справочнике отсутствует предмет с кодом {info.SubjectCode}.");
         BlankSetType blankSetType = subject.BlankSetType;
         int auditoriumCode = info.AuditoriumCode.GetValueOrDefault();
-        return await _helpResource.GetHelpResourceAsync(blankSetType, info.ModuleType, auditoriumCode == 7777);
+        return await _helpResource.GetHelpResourceAsync(blankSetType, info.ModuleType, auditoriumCode == (int)AuditoriumCodes.Staff);
     }
 }

@@ -34,6 +34,7 @@ using ExamInfo = Scan.Domain.Shared.Models.Reports.ExamInfo;
 using EquipmentType = ExamManagement.Application.Contracts.Enums.EquipmentType;
 using IPrintingService = Print.Application.Contracts.Services.IPrintingService;
 using ModuleType = ExamManagement.Domain.Shared.Enums.ModuleType;
+using AuditoriumCodes = Scan.Domain.Shared.Enums.AuditoriumCodes;
 
 namespace Scan.Application.Services;
 
@@ -208,7 +209,7 @@ internal class ReportService : IReportService
             res.AppendLine(
                 "    " + (auditory.AuditoriumCode == 7777
                     ? "Штаб"
-                    : auditory.AuditoriumCode == 10000
+                    : auditory.AuditoriumCode == (int)AuditoriumCodes.Test
                         ? "Тестовое сканирование"
                         : $"Аудитория - {auditory.AuditoriumCode:0000}"));
 
@@ -219,7 +220,7 @@ internal class ReportService : IReportService
         }
 
         var auditoriums =
-            notifications.Where(i => i.AuditoriumCode != 7777).OrderBy(i => i.AuditoriumCode).ToList();
+            notifications.Where(i => i.AuditoriumCode != (int)AuditoriumCodes.Staff).OrderBy(i => i.AuditoriumCode).ToList();
 
         if (auditoriums.Any())
         {
@@ -230,7 +231,7 @@ internal class ReportService : IReportService
             {
                 var scans = await _scanService.GetScansAsync(auditory.ScanAuditoriumExamId, ScanStats.None);
 
-                if (auditory.AuditoriumCode == 10000)
+                if (auditory.AuditoriumCode == (int)AuditoriumCodes.Test)
                 {
                     res.AppendLine("Тестовое сканирование");
                 }

@@ -212,7 +212,7 @@ internal class ScanService : Contracts.Services.IScanService, Domain.Shared.Cont
                 .Where(s => s.BlankType == BlankBarcodeType.Unknown ||
                             s.BlankType == BlankBarcodeType.Form &&
                             s.BlankSubType == FormStationCodes.Undefined &&
-                            s.ScanSession.AuditoriumExam.Auditorium.Code == 7777)
+                            s.ScanSession.AuditoriumExam.Auditorium.Code == (int)AuditoriumCodes.Staff)
                 .AnyAsync();
         });
     }
@@ -568,13 +568,13 @@ internal class ScanService : Contracts.Services.IScanService, Domain.Shared.Cont
                 .ToListAsync();
 
             //если в аудитории печати, бланков с ошибками нет, поэтому их не требуется сортировать
-            if (audCode != 7777)
+            if (audCode != (int)AuditoriumCodes.Staff)
             {
                 scans = _sortingService.Sort(scans);
             }
 
             _sortingService.ChangeSequence(scans);
-            if (audCode != 7777)
+            if (audCode != (int)AuditoriumCodes.Staff)
             {
                 _sortingService.UpdateNotFoundNextBlank(scans);
             }
@@ -606,7 +606,7 @@ internal class ScanService : Contracts.Services.IScanService, Domain.Shared.Cont
             var session = await ctx.ScanSessions
                 .Where(ss => ss.AuditoriumExam.IsDeleted == false)
                 .Where(ss => ss.AuditoriumExam.Auditorium.ExamModuleId == examModuleId)
-                .Where(ss => ss.AuditoriumExam.Auditorium.Code != 10000)
+                .Where(ss => ss.AuditoriumExam.Auditorium.Code != (int)AuditoriumCodes.Test)
                 .Select(ss => new
                 {
                     ss.AuditoriumExam.Auditorium.ExamModuleId,
@@ -727,7 +727,7 @@ internal class ScanService : Contracts.Services.IScanService, Domain.Shared.Cont
         }
 
         if (blank.BlankType == BlankBarcodeType.Unknown
-            && examInfo.AuditoriumCode == 7777)
+            && examInfo.AuditoriumCode == (int)AuditoriumCodes.Staff)
         {
             blank.BlankType = BlankBarcodeType.Form;
         }

@@ -156,12 +156,12 @@ public class StatisticService : IStatisticService, IScanStatsService
         return await _repository.ExecuteAsync(async ctx =>
         {
             var exportedAuditoriumCount = await ctx.ScanAuditoriumExams
-                .Where(s => !s.IsDeleted && s.Auditorium.Code != 10000 && s.Auditorium.ExamModuleId == examModuleId && s.ExportTime.HasValue)
+                .Where(s => !s.IsDeleted && s.Auditorium.Code != (int)AuditoriumCodes.Test && s.Auditorium.ExamModuleId == examModuleId && s.ExportTime.HasValue)
                 .CountAsync();
 
             var stats = await ctx.ScanStatisticItems
                 .Where(s => !s.ScanAuditoriumExam.IsDeleted
-                            && s.ScanAuditoriumExam.Auditorium.Code != 10000
+                            && s.ScanAuditoriumExam.Auditorium.Code != (int)AuditoriumCodes.Test
                             && s.ScanAuditoriumExam.Auditorium.ExamModuleId == examModuleId
                             && statList.Contains(s.StatType))
                 .GroupBy(i => i.StatType, i => i.ActualCount)

@@ -14,6 +14,7 @@ using Scan.Ef;
 using Shared.Application.Contracts.Services;
 using DomainModuleType = ExamManagement.Domain.Shared.Enums.ModuleType;
 using IScanService = Scan.Domain.Shared.Contracts.IScanService;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Application.Services;
 
@@ -67,7 +68,7 @@ internal class TestScanService : ITestScanService
         return await _repository.ExecuteAsync(async ctx =>
         {
             var ts = await _mapper.ProjectTo<TestScanningInfo>(ctx.TestScannings
-                .Where(ts => ts.ScanAuditoriumExam.Auditorium.Code == 10000 &&
+                .Where(ts => ts.ScanAuditoriumExam.Auditorium.Code == (int)AuditoriumCodes.Test &&
                     ts.ScanAuditoriumExam.Auditorium.ExamModuleId == examModuleId))
                 .FirstOrDefaultAsync();
 
@@ -158,7 +159,7 @@ internal class TestScanService : ITestScanService
         await _repository.ExecuteAsync(async ctx =>
         {
             var ts = await ctx.TestScannings
-                .Where(ts => ts.ScanAuditoriumExam.Auditorium.Code == 10000 &&
+                .Where(ts => ts.ScanAuditoriumExam.Auditorium.Code == (int)AuditoriumCodes.Test &&
                     ts.ScanAuditoriumExam.Auditorium.ExamModuleId == examModuleId)
                 .FirstOrDefaultAsync();
             if ((ts is not null) && ts.Completed)

@@ -1,6 +1,7 @@
 using Kim.Common.Infrastructure.Enums;
 using Scan.Application.Contracts.Models;
 using Scan.Application.Services;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Application.Ege.Services;
 
@@ -10,7 +11,7 @@ public class FormTypeBuilder : Application.Services.FormTypeBuilder
     {
         var formTypes = new List<FormType>();
 
-        if (auditoriumCode == 7777)
+        if (auditoriumCode == (int)AuditoriumCodes.Staff)
         {
             var task = blankSetType switch
             {

@@ -2,6 +2,7 @@ using Scan.Domain.Notifications;
 using Scan.Domain.Shared.Models.ScanStatistic;
 using Scan.Domain.Ege.NotificationBuilders;
 using Scheduler.Core.Enums;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Domain.Ege.Services.Notifications;
 
@@ -16,8 +17,8 @@ internal class NotificationService : Scan.Domain.Notifications.NotificationServi
     {
         return auditory.AuditoriumCode switch
         {
-            7777 => new StaffNotificationBuilder {Auditory = auditory, BlankSetType = blankSetType},
-            10000 => new TestNotificationBuilder {Auditory = auditory, BlankSetType = blankSetType},
+            (int)AuditoriumCodes.Staff => new StaffNotificationBuilder {Auditory = auditory, BlankSetType = blankSetType},
+            (int)AuditoriumCodes.Test => new TestNotificationBuilder {Auditory = auditory, BlankSetType = blankSetType},
             _ => blankSetType switch
             {
                 BlankSetType.BasicMath => new BasicMathExamNotificationBuilder {Auditory = auditory, BlankSetType = blankSetType},

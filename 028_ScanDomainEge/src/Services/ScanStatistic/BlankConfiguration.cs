@@ -6,6 +6,7 @@ using Scheduler.Core.Entities;
 using Scheduler.Core.Enums;
 using System;
 using System.Collections.Generic;
+using Scan.Domain.Shared.Enums;
 
 namespace Scan.Domain.Ege.Services.ScanStatistic;
 
@@ -25,7 +26,7 @@ class BlankConfiguration : IBlankConfiguration
         switch (args.AuditoriumCode)
         {
             // Returns straight away, so the Created_120_4 rule below never applies to this room.
-            case 7777:
+            case (int)AuditoriumCodes.Staff:
                 {
                     switch (args.Subject.BlankSetType)
                     {
@@ -63,7 +64,7 @@ class BlankConfiguration : IBlankConfiguration
                     }
                 }
                 return requredTypes;
-            case 10000:
+            case (int)AuditoriumCodes.Test:
                 {
                     return requredTypes;
                 }

@@ -40,7 +40,7 @@ public class StatisticBuildService: IStatisticBuildService
     public ScanStatList Build(ModuleType moduleType, Subject subject,
         ScanAuditorium scanAud)
     {
-        var isStaff = scanAud.AuditoriumCode == 7777;
+        var isStaff = scanAud.AuditoriumCode == (int)AuditoriumCodes.Staff;
         var statsBuilder = GetStatsBuilder(scanAud.AuditoriumCode);
         var blankType = _blankConfiguration.GetAllowedBlankTypes(subject);
 
@@ -85,8 +85,8 @@ public class StatisticBuildService: IStatisticBuildService
     {
         return auditoriumCode switch
         {
-            7777 => _staffStatsBuilder,
-            10000 => _testStatsBuilder,
+            (int)AuditoriumCodes.Staff => _staffStatsBuilder,
+            (int)AuditoriumCodes.Test => _testStatsBuilder,
             _ => _auditoriumStatsBuilder
         };
     }
