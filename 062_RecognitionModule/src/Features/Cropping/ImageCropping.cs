@@ -27,8 +27,7 @@ namespace RecognitionModule.Features.Cropping
 
             foreach (var field in config.Fields)
             {
-                // Both sides compare enum values; the int cast on the first makes no difference.
-                bool is_Cell = (int)field.CropResultMode == (int)CropResultModeEnum.Cells || field.CropResultMode == CropResultModeEnum.FieldAndCells;
+                bool is_Cell = field.CropResultMode == CropResultModeEnum.Cells || field.CropResultMode == CropResultModeEnum.FieldAndCells;
                 if (field.Type == FieldTypesEnum.WithoutCells)
                 {
                     List<CroppedSymbol> res_withoutCells = croppingMethods.CropWithoutCells(img, field, config, operationId, _logger);
