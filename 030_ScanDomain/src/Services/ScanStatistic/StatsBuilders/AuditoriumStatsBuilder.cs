@@ -33,26 +33,7 @@ internal class AuditoriumStatsBuilder : StatsBuilderBase, IAuditoriumStatsBuilde
             stat.Add(ScanStats.AuditoriumTableBlack);
         }
 
-        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Regional))
-        {
-            stat.Add(ScanStats.AuditoriumTableRegional);
-        }
-
-        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Federal))
-        {
-            stat.Add(ScanStats.AuditoriumTableFederal);
-        }
-
-        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Control))
-        {
-            stat.Add(ScanStats.AuditoriumTableControl);
-        }
-
-        if ((allowedBlankTypes & (BlankBarcodeType.Regional | BlankBarcodeType.Federal |
-                                  BlankBarcodeType.Control)) != 0)
-        {
-            stat.Add(ScanStats.AuditoriumTableDramerix);
-        }
+        AddTableStats(stat, allowedBlankTypes);
 
         // These three stats close the list for every exam, whatever blank types are allowed.
         stat.Add(ScanStats.AuditoriumForms);

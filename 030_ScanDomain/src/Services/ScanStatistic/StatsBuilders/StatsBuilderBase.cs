@@ -23,4 +23,32 @@ public abstract class StatsBuilderBase : IStatsBuilder
         BlankBarcodeType allowedBlankTypes);
 
     #endregion
+
+    /// <summary>
+    /// Adds the table stat of each regional, federal and control blank type the exam allows, then
+    /// the Dramerix table when any of them is allowed.
+    /// </summary>
+    protected static void AddTableStats(List<ScanStats> stat, BlankBarcodeType allowedBlankTypes)
+    {
+        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Regional))
+        {
+            stat.Add(ScanStats.AuditoriumTableRegional);
+        }
+
+        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Federal))
+        {
+            stat.Add(ScanStats.AuditoriumTableFederal);
+        }
+
+        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Control))
+        {
+            stat.Add(ScanStats.AuditoriumTableControl);
+        }
+
+        if ((allowedBlankTypes & (BlankBarcodeType.Regional | BlankBarcodeType.Federal |
+                                  BlankBarcodeType.Control)) != 0)
+        {
+            stat.Add(ScanStats.AuditoriumTableDramerix);
+        }
+    }
 }

@@ -33,26 +33,7 @@ internal class TestStatsBuilder : StatsBuilderBase, ITestStatsBuilder
             stat.Add(ScanStats.AuditoriumTableBlack);
         }
 
-        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Regional))
-        {
-            stat.Add(ScanStats.AuditoriumTableRegional);
-        }
-
-        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Federal))
-        {
-            stat.Add(ScanStats.AuditoriumTableFederal);
-        }
-
-        if (allowedBlankTypes.HasFlag(BlankBarcodeType.Control))
-        {
-            stat.Add(ScanStats.AuditoriumTableControl);
-        }
-
-        if ((allowedBlankTypes & (BlankBarcodeType.Regional | BlankBarcodeType.Federal |
-                                  BlankBarcodeType.Control)) != 0)
-        {
-            stat.Add(ScanStats.AuditoriumTableDramerix);
-        }
+        AddTableStats(stat, allowedBlankTypes);
 
         stat.Add(ScanStats.TestParticipants);
 
