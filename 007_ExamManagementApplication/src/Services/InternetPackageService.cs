@@ -298,8 +298,7 @@ internal class InternetPackageService : IInternetPackageService
                     await tran.CommitAsync();
 
                     if (existingIp != null)
-                        try { await _fullPackageService.DeleteFileAsync(existingIp.PackageHash); }
-                        catch (Exception deleteEx) { _logger.LogWarning(deleteEx, "Не удалось удалить файл предыдущего интернет-пакета"); }
+                        await DeleteReplacedPackageFileAsync(existingIp.PackageHash);
 
                     return _mapper.Map<InternetPackage>(iPack);
                 }
@@ -422,9 +421,8 @@ internal class InternetPackageService : IInternetPackageService
 
                     await ctx.SaveChangesAsync();
                     await tran.CommitAsync();
-                    if (oldHash != null && oldHash != hash && _fullPackageService.FileExists(oldHash))
-                        try { await _fullPackageService.DeleteFileAsync(oldHash); }
-                        catch (Exception deleteEx) { _logger.LogWarning(deleteEx, "Не удалось удалить файл предыдущего интернет-пакета"); }
+                    if (oldHash != null && oldHash != hash)
+                        await DeleteReplacedPackageFileAsync(oldHash);
                     resultPackageDto = _mapper.Map<InternetPackage>(existingPackage);
                 }
                 catch (Exception ex)
@@ -498,5 +496,15 @@ internal class InternetPackageService : IInternetPackageService
 
             return await _mapper.ProjectTo<Contracts.Models.ExamModule>(concernedModules).ToListAsync();
         });
+    }
+
+    /// <summary>
+    /// Deletes the file of a package that a committed replacement no longer points to; a failure is
+    /// only logged, as the replacement already stands.
+    /// </summary>
+    private async Task DeleteReplacedPackageFileAsync(string packageHash)
+    {
+        try { await _fullPackageService.DeleteFileAsync(packageHash); }
+        catch (Exception deleteEx) { _logger.LogWarning(deleteEx, "Не удалось удалить файл предыдущего интернет-пакета"); }
     }
 }
