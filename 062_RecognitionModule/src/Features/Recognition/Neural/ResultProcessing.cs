@@ -87,7 +87,8 @@ namespace RecognitionModule.Features.Recognition.Neural
             // counted as runners-up.
             var firstPlace = FilteredResults2.First();
 
-            var secondPlaces = FilteredResults2.Skip(1).Where(x => !IsLookAlike(firstPlace.Label, x.Label)).ToList();
+            var replaceDictionary = GetReplaceDictionary();
+            var secondPlaces = FilteredResults2.Skip(1).Where(x => !IsLookAlike(replaceDictionary, firstPlace.Label, x.Label)).ToList();
 
             // Определение вероятоности результата распознавания.
             bool correctionConfidenceResult = !secondPlaces.Any() || firstPlace.Confidence / secondPlaces.First().Confidence > 10;
@@ -158,10 +159,10 @@ namespace RecognitionModule.Features.Recognition.Neural
 
             return results;
         }
-        private static bool IsLookAlike(string first, string second)
+        private static bool IsLookAlike(Dictionary<string, List<string>> replaceDictionary, string first, string second)
         {
             if (first == second) return true;
-            return GetReplaceDictionary().Any(p => (p.Key == first || p.Value.Contains(first)) && (p.Key == second || p.Value.Contains(second)));
+            return replaceDictionary.Any(p => (p.Key == first || p.Value.Contains(first)) && (p.Key == second || p.Value.Contains(second)));
         }
 
         private static Dictionary<string, List<string>> GetReplaceDictionary()
