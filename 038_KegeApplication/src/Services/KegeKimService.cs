@@ -253,7 +253,8 @@ namespace Kege.Application.Services
 
                     foreach (var answer in answers)
                     {
-                        if (answer.Id is null || existing.All(x => x.Id != answer.Id))
+                        var exist = existing.FirstOrDefault(x => x.Id == answer.Id);
+                        if (exist is null)
                         {
                             toAdd.Add(new KegeAnswer
                             {
@@ -265,7 +266,6 @@ namespace Kege.Application.Services
                         }
                         else
                         {
-                            var exist = existing.FirstOrDefault(x => x.Id == answer.Id);
                             if (exist.Value != answer.Value)
                             {
                                 exist.Value = answer.Value;
