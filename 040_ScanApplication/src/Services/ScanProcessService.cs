@@ -268,7 +268,8 @@ internal class ScanProcessService : IScanProcessService
         _logger.LogInformation("Destroy Recognition service proxy.");
         lock (_recognitionLock)
         {
-            _recognitionService?.Dispose();
+            // Only the shared reference is dropped: an image or a re-recognition still running on
+            // this client keeps it to the end, so it is not disposed under them.
             _recognitionService = null;
         }
     }
