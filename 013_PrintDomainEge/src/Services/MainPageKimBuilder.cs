@@ -20,7 +20,7 @@ internal class MainPageKimBuilder : IMainPageKimBuilder
             .Load(template)
             .AddWaterMark(kimNumber)
             .AddBarcode(kimNumber, 800, 230, true, true, 2, false)
-            .AddBarcode(kimNumber, 590, 20, true, true, 2, false)
+            .AddBarcode(kimNumber, 590, 20, true, false, 2, false)
             .AddText($"КИМ № {kimNumber}", 795, 570, isRotate90: true, fontSize: 32);
             
         // When order is null, the copy line is left off. For example, order 1 prints "Экземпляр №
