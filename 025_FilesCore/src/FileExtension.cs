@@ -20,7 +20,7 @@ namespace Files.Core
             var directories  = new string[0];
             try
             {
-                files.AddRange(Directory.GetFiles(path, pattern, option));
+                files.AddRange(Directory.GetFiles(path, pattern, SearchOption.TopDirectoryOnly));
                 if (option == SearchOption.AllDirectories)
                 {
                     directories = Directory.GetDirectories(path);
