@@ -207,7 +207,7 @@ internal class ReportService : IReportService
         foreach (var auditory in notifications)
         {
             res.AppendLine(
-                "    " + (auditory.AuditoriumCode == 7777
+                "    " + (auditory.AuditoriumCode == (int)AuditoriumCodes.Staff
                     ? "Штаб"
                     : auditory.AuditoriumCode == (int)AuditoriumCodes.Test
                         ? "Тестовое сканирование"
